@@ -27,7 +27,7 @@ namespace FrameworkBase.Repository
             {
                 // Key properties are never marked modified, so an update cannot change a record's
                 // identity.
-                if (prop.Name != "id" && prop.Name != "subId" && prop.Name != "subId2")
+                if (prop.Name != "Id" && prop.Name != "subId" && prop.Name != "subId2")
                 {
                     if (prop.Name != "CreateUserId" && prop.Name != "CreateDate")
                     {

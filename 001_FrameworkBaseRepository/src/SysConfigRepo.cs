@@ -7,10 +7,8 @@ namespace FrameworkBase.Repository
     using FrameworkBase.Infrastructure;
     using System.Collections.Generic;
     using Newtouch.Core.Common;
-    using Newtouch.Core.ExceptionHandling;
     using Newtouch.Core.Common.Exceptions;
     using Newtouch.Tools;
-    using Newtouch.Core.Common.Domain;
     using System.Data;
 
     public sealed class SysConfigRepo : RepositoryBase<SysConfigEntity>, ISysConfigRepo

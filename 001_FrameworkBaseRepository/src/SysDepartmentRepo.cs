@@ -1,8 +1,9 @@
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common;
-using Calrovel.Core.Common.Exceptions;
+using Newtouch.Core.Common;
+using Newtouch.Core.Common.Exceptions;
+using Newtouch.Infrastructure.EF;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;

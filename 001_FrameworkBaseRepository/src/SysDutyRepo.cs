@@ -1,7 +1,7 @@
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common.Exceptions;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Core.Common.Exceptions;
+using Newtouch.Infrastructure.EF;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -2,6 +2,7 @@ using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
 using Newtouch.Core.Common;
+using Newtouch.Infrastructure.EF;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using FrameworkBase.Domain;
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
-using FrameworkBase.Domain.IService;
 using FrameworkBase.Infrastructure;
 using Newtouch.Infrastructure.EF;
 using Newtouch.Core.Common.Extension;

@@ -2,7 +2,6 @@ using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
 using Newtouch.Infrastructure.EF;
-using Newtouch.Infrastructure.EF.SqlServer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,11 +2,11 @@ using System;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
-using Calrovel.Infrastructure.EF;
-using Calrovel.Core.Common;
-using Calrovel.Core.Common.Exceptions;
-using Calrovel.Common;
-using Calrovel.Tools;
+using Newtouch.Infrastructure.EF;
+using Newtouch.Core.Common;
+using Newtouch.Core.Common.Exceptions;
+using Newtouch.Common;
+using Newtouch.Tools;
 using System.Collections.Generic;
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Infrastructure;
@@ -175,7 +175,7 @@ namespace FrameworkBase.DmnService
                 db.SaveChange();
                 if (oldModel != null)
                 {
-                    AppLogger.WriteEntityChangeRecordLog(oldModel, userEntity, Calrovel.Infrastructure.EF.IEntity<SysUserEntity>.GetTableName(), oldModel.Id);
+                    AppLogger.WriteEntityChangeRecordLog(oldModel, userEntity, Newtouch.Infrastructure.EF.IEntity<SysUserEntity>.GetTableName(), oldModel.Id);
                 }
 
             }

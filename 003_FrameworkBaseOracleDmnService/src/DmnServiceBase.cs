@@ -8,14 +8,14 @@
 using System.Data.Common;
 using System.Collections.Generic;
 using System;
-using Calrovel.Infrastructure;
+using Newtouch.Infrastructure;
 using System.Diagnostics;
-using Calrovel.Core.Common;
-using Calrovel.Tools;
+using Newtouch.Core.Common;
+using Newtouch.Tools;
 using Oracle.ManagedDataAccess.Client;
 using System.Linq;
 using System.Text;
-using Calrovel.Core.Common.Interface;
+using Newtouch.Core.Common.Interface;
 namespace FrameworkBase.Oracle.DmnService
 
 {

@@ -7,7 +7,7 @@ using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IDomainServices;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common.Exceptions;
+using Newtouch.Core.Common.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

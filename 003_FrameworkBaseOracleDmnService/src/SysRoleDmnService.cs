@@ -10,10 +10,8 @@ using FrameworkBase.Domain.IDomainServices;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
 using FrameworkBase.Infrastructure.DmnServiceUtils;
-using Calrovel.Core.Common;
-using Calrovel.Core.Common.Extension;
-using Calrovel.Infrastructure.EF.Extensions;
-using Calrovel.RALTAVO.Tools;
+using Newtouch.Core.Common;
+using Newtouch.Core.Common.Extension;
 using System.Collections.Generic;
 using System.Linq;
 namespace FrameworkBase.Oracle.DmnService

@@ -1,4 +1,4 @@
-using Calrovel.Infrastructure.EF;
+using Newtouch.Infrastructure.EF;
 using FrameworkBase.Infrastructure;
 using System;
 using System.Collections.Generic;
@@ -6,13 +6,13 @@ using System.Linq;
 using System.Text;
 using FrameworkBase.Domain.Entity;
 using System.Linq.Expressions;
-using Calrovel.Core.Common;
-using Calrovel.Tools;
+using Newtouch.Core.Common;
+using Newtouch.Tools;
 using FrameworkBase.Domain.IRepository;
-using Calrovel.Common;
-using Calrovel.Core.Common.Exceptions;
+using Newtouch.Common;
+using Newtouch.Core.Common.Exceptions;
 using FrameworkBase.Domain.ValueObjects;
-using Calrovel.Core.Common.Security;
+using Newtouch.Core.Common.Security;
 using FrameworkBase.Domain.IDomainServices;
 using Oracle.ManagedDataAccess.Client;
 
@@ -208,7 +208,7 @@ namespace FrameworkBase.Oracle.DmnService
                 db.Commit();
                 if (oldEntity != null)
                 {
-                    AppLogger.WriteEntityChangeRecordLog(oldEntity, userEntity, Calrovel.Infrastructure.EF.IEntity<SysUserEntity>.GetTableName(), oldEntity.Id, null, null);
+                    AppLogger.WriteEntityChangeRecordLog(oldEntity, userEntity, Newtouch.Infrastructure.EF.IEntity<SysUserEntity>.GetTableName(), oldEntity.Id, null, null);
                 }
             }
         }

@@ -5,13 +5,13 @@
  * current operator on first read and caches it per instance.
  */
 using FrameworkBase.Domain.Entity;
-using Calrovel.Core.Common;
-using Calrovel.Infrastructure;
+using Newtouch.Core.Common;
+using Newtouch.Infrastructure;
 using System;
 using System.Web;
-using Calrovel.Common.Operator;
+using Newtouch.Common.Operator;
 using FrameworkBase.Domain.IRepository;
-using Calrovel.Common;
+using Newtouch.Common;
 
 namespace FrameworkBase.Application
 {

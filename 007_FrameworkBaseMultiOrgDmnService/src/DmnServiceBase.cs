@@ -1,7 +1,6 @@
 using Newtouch.Common.Operator;
-using Newtouch.Core.Common.Utils;
+using Newtouch.Core.Common;
 using Newtouch.Infrastructure;
-using Newtouch.Infrastructure.BDBost;
 
 namespace FrameworkBase.MultiOrg.DmnService
 {

@@ -2,10 +2,7 @@ using FrameworkBase.MultiOrg.Domain.DTO;
 using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using FrameworkBase.MultiOrg.Domain.ValueObjects;
-using FrameworkBase.MultiOrg.Infrastructure.ErrorMessage;
 using Newtouch.Core.Common;
-using Newtouch.Core.Common.Utils;
-using Newtouch.Infrastructure.Exceptions;
 using System.Collections.Generic;
 
 namespace FrameworkBase.MultiOrg.DmnService

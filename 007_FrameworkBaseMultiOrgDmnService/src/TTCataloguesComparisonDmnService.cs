@@ -1,10 +1,8 @@
 using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using FrameworkBase.MultiOrg.Domain.ValueObjects;
-using FrameworkBase.MultiOrg.Infrastructure.ErrorMessage;
 using Newtouch.Common.Model;
 using Newtouch.Core.Common;
-using Newtouch.Infrastructure.Exceptions;
 using System.Collections.Generic;
 
 namespace FrameworkBase.MultiOrg.DmnService

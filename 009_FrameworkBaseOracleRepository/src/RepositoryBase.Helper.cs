@@ -1,11 +1,9 @@
 using FrameworkBase.Domain;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common;
-using Calrovel.Core.Common.Interface;
-using Calrovel.Core.Domain;
-using Calrovel.Core.SqlExecutor;
-using Calrovel.Infrastructure;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Core.Common;
+using Newtouch.Core.Common.Interface;
+using Newtouch.Infrastructure;
+using Newtouch.Infrastructure.EF;
 using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Collections.Generic;
@@ -20,7 +18,7 @@ namespace FrameworkBase.Oracle.Repository
     /// <summary>
     /// 仓储层
     /// </summary>
-    public class RepositoryBase<TEntity> : Calrovel.Infrastructure.EF.RepositoryBase<TEntity> where TEntity : class,new()
+    public class RepositoryBase<TEntity> : Newtouch.Infrastructure.EF.RepositoryBase<TEntity> where TEntity : class,new()
     {
         public RepositoryBase(IDatabaseFactory databaseFactory) : base(databaseFactory)
         {

@@ -3,7 +3,7 @@ using System.Linq;
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common.Exceptions;
+using Newtouch.Core.Common.Exceptions;
 using Oracle.ManagedDataAccess.Client;
 
 namespace FrameworkBase.Oracle.Repository

@@ -4,9 +4,9 @@ namespace FrameworkBase.Oracle.Repository
     using FrameworkBase.Domain.Entity;
     using FrameworkBase.Domain.IRepository;
     using FrameworkBase.Infrastructure;
-    using Calrovel.Core.Common;
-    using Calrovel.Core.Common.Exceptions;
-    using Oracle.ManagedDataAccess.Client;
+    using Newtouch.Core.Common;
+    using Newtouch.Core.Common.Exceptions;
+    using global::Oracle.ManagedDataAccess.Client;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;

@@ -1,8 +1,8 @@
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common.Exceptions;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Core.Common.Exceptions;
+using Newtouch.Infrastructure.EF;
 using Oracle.ManagedDataAccess.Client;
 using System.Collections.Generic;
 using System.Data.Common;

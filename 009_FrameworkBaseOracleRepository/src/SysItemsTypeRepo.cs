@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Newtouch.Infrastructure.EF;
-using Newtouch.Core.Common.Extensions;
 using System.Data.Common;
 using Oracle.ManagedDataAccess.Client;
 using Newtouch.Core.Common.Exceptions;

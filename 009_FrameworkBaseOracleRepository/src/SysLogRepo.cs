@@ -1,8 +1,8 @@
 using FrameworkBase.Domain.Entity;
 using FrameworkBase.Domain.IRepository;
 using FrameworkBase.Infrastructure;
-using Calrovel.Core.Common;
-using Calrovel.Tools;
+using Newtouch.Core.Common;
+using Newtouch.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -13,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Calrovel.Core.Common.Extension;
+using Newtouch.Core.Common.Extension;
 
 namespace FrameworkBase.Application.Implementation
 {

@@ -2,7 +2,7 @@ using FrameworkBase.MultiOrg.DmnService;
 using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using FrameworkBase.MultiOrg.Domain.IRepository;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Infrastructure.EF;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

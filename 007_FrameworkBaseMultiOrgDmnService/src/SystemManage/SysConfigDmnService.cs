@@ -2,7 +2,7 @@ using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices.SystemManage;
 using FrameworkBase.MultiOrg.Domain.IRepository;
 using FrameworkBase.MultiOrg.DmnService;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Infrastructure.EF;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 

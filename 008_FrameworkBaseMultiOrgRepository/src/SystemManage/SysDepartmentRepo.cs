@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Infrastructure.EF;
 
 namespace FrameworkBase.MultiOrg.Repository.SystemManage
 {

@@ -3,7 +3,7 @@ using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Infrastructure;
 using FrameworkBase.MultiOrg.Domain.IRepository;
 using System.Data.SqlClient;
-using Calrovel.Infrastructure.EF;
+using Newtouch.Infrastructure.EF;
 
 namespace FrameworkBase.MultiOrg.Repository.SystemManage
 {

@@ -1,8 +1,6 @@
 using Newtouch.Tools;
 using Newtouch.Common;
-using Newtouch.Core.Redis;
 using System.Web;
-using Newtouch.HIS.API.Common;
 
 namespace FrameworkBase.MultiOrg.Infrastructure
 {

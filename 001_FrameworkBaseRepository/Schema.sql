@@ -1,0 +1,25 @@
+-- FrameworkBase SQL Server database (parts 001, 002): entity tables, and views under the names the given SQL reads.
+CREATE TABLE SysConfig (Id TEXT PRIMARY KEY, Code TEXT, ConfigName TEXT, Value TEXT, Remark TEXT, Description TEXT, zt TEXT);
+CREATE TABLE SysDepartment (Id TEXT PRIMARY KEY, Code TEXT, Name TEXT, ParentId TEXT, SortCode INTEGER, CompanyId TEXT, Status INTEGER, F_EnCode TEXT, F_Code TEXT, F_Name TEXT, F_Nature TEXT, F_Manager TEXT, F_Status INTEGER, F_DeleteMark INTEGER, F_EnabledMark INTEGER);
+CREATE TABLE SysDuty (Id TEXT PRIMARY KEY, Code TEXT, Name TEXT, QueryCode TEXT, Status INTEGER, EnabledMark INTEGER, Remark TEXT, CreatorId TEXT, CreateDate TEXT, ModifyId TEXT, ModifyDate TEXT, DeleteId TEXT, DeleteDate TEXT, IsDeleted INTEGER);
+CREATE TABLE SysItemsData (Id TEXT PRIMARY KEY, ItemId TEXT, ItemCode TEXT, ParentId TEXT, Code TEXT, Name TEXT, FullName TEXT, SimpleSpelling TEXT, IsDefault INTEGER, Remark TEXT, Description TEXT, SortCode INTEGER, DeleteMark INTEGER, IsValid INTEGER);
+CREATE TABLE SysItemsType (Id TEXT PRIMARY KEY, Code TEXT, ItemName TEXT, Name TEXT, ParentId TEXT, Description TEXT, Type INTEGER, IsCheck INTEGER, Status INTEGER, EnabledMark INTEGER, IsEnabled INTEGER, BelongSystem TEXT);
+CREATE TABLE SysLog (Id TEXT PRIMARY KEY, Type TEXT, Account TEXT, Date TEXT, CreateTime TEXT, Result INTEGER);
+CREATE TABLE SysModule (Id TEXT PRIMARY KEY, ParentId TEXT, ParentName TEXT, Target TEXT, zt TEXT, px INTEGER, IsAuthorize INTEGER, AuthorizeUrl TEXT, DeleteMark INTEGER, AddUser TEXT, AddDate TEXT, EnCode TEXT, FullName TEXT, EnabledMark INTEGER, IsMenu INTEGER, SortCode INTEGER, Icon TEXT, F_ParentId TEXT, F_Code TEXT, F_Name TEXT, F_FullName TEXT, F_Icon TEXT, F_UrlAddress TEXT, F_Target TEXT, F_SortCode INTEGER, F_EnabledMark INTEGER, F_DeleteMark INTEGER, F_Description TEXT);
+CREATE TABLE SysRole (Id TEXT PRIMARY KEY, Code TEXT, zt TEXT, FullName TEXT, DeleteMark INTEGER, F_EnCode TEXT, F_FullName TEXT, F_DeleteMark INTEGER, F_EnabledMark INTEGER);
+CREATE TABLE SysRoleAuthorize (Id TEXT PRIMARY KEY, RoleId TEXT, ItemId TEXT, ItemType INTEGER, FunctionId TEXT, zt TEXT);
+CREATE TABLE SysStaff (Id TEXT PRIMARY KEY, gh TEXT, Xm TEXT, Py TEXT, Xb TEXT, Rybm TEXT, Title TEXT, Zgxklb TEXT, Bzlb TEXT, Sfzjh TEXT, Bysj TEXT, Byyx TEXT, Xxxgrq TEXT, Rycbcsbz TEXT, Zt TEXT, Tel TEXT, Phone TEXT, SupervisorId TEXT, SrcSysId TEXT, CreateUser TEXT, UpdateUser TEXT, DeleteMark INTEGER, DeleteTime TEXT, DeleteRemark TEXT);
+CREATE TABLE SysStaffDuty (Id TEXT PRIMARY KEY, StaffId TEXT, DutyId TEXT, Sort TEXT);
+CREATE TABLE SysUser (Id TEXT PRIMARY KEY, Account TEXT, UserName TEXT, zt TEXT, OrganizeId TEXT, OrgName TEXT, SfZj INTEGER);
+CREATE TABLE SysUserLogOn (Id TEXT PRIMARY KEY, UserId TEXT, UserPassword TEXT, UserSecretkey TEXT, Salt TEXT, F_UserPassword TEXT, F_UserSecretkey TEXT, LockFlag INTEGER, Locked INTEGER, DeleteMark INTEGER, ErrorTimes INTEGER, LastVisit TEXT, PreviousVisit TEXT, F_LogOnCount INTEGER, F_LastVisitTime TEXT, F_PreviousVisitTime TEXT, ChangePasswordDate TEXT, IsOnlyLogin INTEGER);
+CREATE TABLE SysUserRole (Id TEXT PRIMARY KEY, UserId TEXT, RoleId TEXT, SortCode TEXT, CreateUserId TEXT, IsDeleted INTEGER, BasicData INTEGER);
+CREATE TABLE SysUserStaff (Id TEXT PRIMARY KEY, UserId TEXT, StaffId TEXT, IsOnlyLogin INTEGER);
+CREATE VIEW RS_SysDepartment AS SELECT * FROM SysDepartment;
+CREATE VIEW F_SysDepartment AS SELECT * FROM SysDepartment;
+CREATE VIEW Sys_ItemsData AS SELECT * FROM SysItemsData;
+CREATE VIEW Sys_Module AS SELECT * FROM SysModule;
+CREATE VIEW Sys_Role AS SELECT * FROM SysRole;
+CREATE VIEW Sys_Staff AS SELECT *, Xm AS Name FROM SysStaff;
+CREATE VIEW Sys_StaffDuty AS SELECT * FROM SysStaffDuty;
+CREATE VIEW Sys_User AS SELECT * FROM SysUser;
+CREATE VIEW Sys_UserStaff AS SELECT * FROM SysUserStaff;

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using FrameworkBase.Domain.Entity;
+
+namespace FrameworkBase.Domain.IDomainServices
+{
+    public interface IItemDmnService
+    {
+        IList<SysItemsDataEntity> GetValidListByItemCode(string code);
+    }
+}

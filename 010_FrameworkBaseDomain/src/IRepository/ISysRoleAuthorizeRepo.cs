@@ -1,0 +1,9 @@
+using FrameworkBase.Domain.Entity;
+using Newtouch.Infrastructure.EF;
+
+namespace FrameworkBase.Domain.IRepository
+{
+    public interface ISysRoleAuthorizeRepo : IRepositoryBase<SysRoleAuthorizeEntity>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkBase.Domain.ValueObjects
+{
+    public class SysUserStaffVO
+    {
+        public string StaffName { get; set; }
+    }
+}
