@@ -4,7 +4,6 @@ using Newtouch.Infrastructure;
 using System;
 using System.Configuration;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,10 +18,8 @@ namespace FrameworkBase.Tests
     {
         public static string NewDatabase(string schema)
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Security.sln"))) root = Path.GetDirectoryName(root);
             var connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-            Execute(connectionString, File.ReadAllText(Path.Combine(root, schema)));
+            Execute(connectionString, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, schema)));
             return connectionString;
         }
 

@@ -1,4 +1,4 @@
-using Calrovel.Common.Operator;
+using Newtouch.Common.Operator;
 
 namespace FrameworkBase.MultiOrg.Application
 {
