@@ -1,5 +1,9 @@
-using Newtouch.Tools;
-using Newtouch.Common;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtouch.Core.Common;
+using Newtouch.Core.Common.Exceptions;
+using System.Net.Http;
+using System.Text;
 using System.Web;
 
 namespace FrameworkBase.MultiOrg.Infrastructure
@@ -13,19 +17,27 @@ namespace FrameworkBase.MultiOrg.Infrastructure
         private static string cachedToken;
         private static string cachedTokenKey;
 
+        private static readonly HttpClient client = new HttpClient();
+
         private static string SiteApiHost
         {
-            get { return null; }
+            get { return ConfigurationHelper.GetAppConfigValue("SiteApiHost", true); }
         }
 
         private static string SiteAppId
         {
-            get { return null; }
+            get { return ConfigurationHelper.GetAppConfigValue("SiteAppId", true); }
         }
 
         public static string GetToken(bool force = false)
         {
-            return null;
+            var key = GetTokenCacheKey();
+            if (force || cachedToken == null || cachedTokenKey != key)
+            {
+                cachedToken = Request("token", GetTokenGetReqBody(), 0, false);
+                cachedTokenKey = key;
+            }
+            return cachedToken;
         }
 
         /// <summary>
@@ -35,41 +47,56 @@ namespace FrameworkBase.MultiOrg.Infrastructure
         public static TResp Request<TResp>(string url, object req, int tokenExpireReTryTimes = 1, bool autoAppendToken = true, HttpContext httpContext = null)
             where TResp : new()
         {
-            return default(TResp);
+            return JsonConvert.DeserializeObject<TResp>(Request(url, req, tokenExpireReTryTimes, autoAppendToken));
         }
         public static string Request(string url, object req, int tokenExpireReTryTimes = 1, bool autoAppendToken = true)
         {
-            return null;
+            for (var times = 0; ; times++)
+            {
+                var content = new StringContent(BuildRequestBody(req, autoAppendToken), Encoding.UTF8, "application/json");
+                var resp = (JObject)DeserializeResponse(client.PostAsync(BuildRequestUrl(url), content).Result.Content.ReadAsStringAsync().Result);
+                // code 401: the token has expired or is unknown to the site API
+                if ((int)resp["code"] == 401 && times < tokenExpireReTryTimes)
+                {
+                    GetToken(true);
+                    continue;
+                }
+                if ((int)resp["code"] != 0) throw new FailedException((string)resp["msg"]);
+                return resp["data"]?.ToString();
+            }
         }
 
         public static string GetTokenCacheKey()
         {
-            return null;
+            return "SiteAPIToken_" + typeof(T).FullName + SiteAppId;
         }
 
         public static object GetTokenGetReqBody()
         {
-            return null;
+            return new { appId = SiteAppId };
         }
 
         private static string BuildRequestUrl(string o)
         {
-            return null;
+            return SiteApiHost.TrimEnd('/') + "/" + o.TrimStart('/');
         }
 
         private static string SerializeRequest(object o = null)
         {
-            return null;
+            return JsonConvert.SerializeObject(o ?? new object());
         }
 
         private static object DeserializeResponse(string o)
         {
-            return null;
+            return JObject.Parse(o);
         }
 
         private static string BuildRequestBody(object o, bool ad)
         {
-            return null;
+            if (!ad) return SerializeRequest(o);
+            var body = JObject.Parse(SerializeRequest(o));
+            body["token"] = GetToken();
+            return SerializeRequest(body);
         }
     }
 }
