@@ -4,6 +4,7 @@ using Newtouch.Infrastructure;
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,12 +30,21 @@ namespace FrameworkBase.Tests
         }
 
         /// <summary>
-        /// Fresh database from the schema, parts composed over one DefaultDatabaseFactory.
+        /// Fresh database from the schema, parts composed over one database factory (the MultiOrg
+        /// one for 008's schema) and the given instances (e.g. a logger).
         /// </summary>
         public static string Compose(string schema, params Type[] parts)
         {
+            return ComposeWith(schema, parts);
+        }
+
+        public static string ComposeWith(string schema, Type[] parts, params object[] instances)
+        {
             var connectionString = NewDatabase(schema);
-            DependencyDefaultInstanceResolver.Compose(Array.ConvertAll(parts, t => t.Assembly), new DefaultDatabaseFactory(connectionString));
+            IDatabaseFactory factory = schema.StartsWith("008")
+                ? new MultiOrg.Infrastructure.DefaultDatabaseFactory(connectionString)
+                : new DefaultDatabaseFactory(connectionString);
+            DependencyDefaultInstanceResolver.Compose(Array.ConvertAll(parts, t => t.Assembly), instances.Append(factory).ToArray());
             return connectionString;
         }
 
