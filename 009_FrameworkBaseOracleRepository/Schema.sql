@@ -7,7 +7,7 @@ CREATE TABLE SysItemsType (Id TEXT PRIMARY KEY, Code TEXT, ItemName TEXT, Name T
 CREATE TABLE SysLog (Id TEXT PRIMARY KEY, Type TEXT, Account TEXT, Date TEXT, CreateTime TEXT, Result INTEGER);
 CREATE TABLE SysModule (Id TEXT PRIMARY KEY, ParentId TEXT, ParentName TEXT, Target TEXT, zt TEXT, px INTEGER, IsAuthorize INTEGER, AuthorizeUrl TEXT, DeleteMark INTEGER, AddUser TEXT, AddDate TEXT, EnCode TEXT, FullName TEXT, EnabledMark INTEGER, IsMenu INTEGER, SortCode INTEGER, Icon TEXT, F_ParentId TEXT, F_Code TEXT, F_Name TEXT, F_FullName TEXT, F_Icon TEXT, F_UrlAddress TEXT, F_Target TEXT, F_SortCode INTEGER, F_EnabledMark INTEGER, F_DeleteMark INTEGER, F_Description TEXT);
 CREATE TABLE SysRole (Id TEXT PRIMARY KEY, Code TEXT, zt TEXT, FullName TEXT, DeleteMark INTEGER, F_EnCode TEXT, F_FullName TEXT, F_DeleteMark INTEGER, F_EnabledMark INTEGER);
-CREATE TABLE SysRoleAuthorize (Id TEXT PRIMARY KEY, RoleId TEXT, ItemId TEXT, ItemType INTEGER, FunctionId TEXT, zt TEXT);
+CREATE TABLE SysRoleAuthorize (Id TEXT PRIMARY KEY, RoleId TEXT, ItemId TEXT, ItemType INTEGER, zt TEXT);
 CREATE TABLE SysStaff (Id TEXT PRIMARY KEY, gh TEXT, Xm TEXT, Py TEXT, Xb TEXT, Rybm TEXT, Title TEXT, Zgxklb TEXT, Bzlb TEXT, Sfzjh TEXT, Bysj TEXT, Byyx TEXT, Xxxgrq TEXT, Rycbcsbz TEXT, Zt TEXT, Tel TEXT, Phone TEXT, SupervisorId TEXT, SrcSysId TEXT, CreateUser TEXT, UpdateUser TEXT, DeleteMark INTEGER, DeleteTime TEXT, DeleteRemark TEXT);
 CREATE TABLE SysStaffDuty (Id TEXT PRIMARY KEY, StaffId TEXT, DutyId TEXT, Sort TEXT);
 CREATE TABLE SysUser (Id TEXT PRIMARY KEY, Account TEXT, UserName TEXT, zt TEXT, OrganizeId TEXT, OrgName TEXT, SfZj INTEGER);

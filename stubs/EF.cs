@@ -25,9 +25,20 @@ namespace Newtouch.Infrastructure.EF
         private readonly IEnumerable<Type> _entityTypes;
 
         public EFDbContext(string connectionString, IEnumerable<Type> entityTypes)
-            : base(new DbContextOptionsBuilder().UseSqlite(connectionString).Options)
+            : base(new DbContextOptionsBuilder().UseSqlite(connectionString).ReplaceService<Microsoft.EntityFrameworkCore.Infrastructure.IModelCacheKeyFactory, ModelCacheKeyFactory>().Options)
         {
             _entityTypes = entityTypes;
+        }
+
+        /// <summary>
+        /// One model per set of entity classes, so that both databases' contexts live in one process.
+        /// </summary>
+        private sealed class ModelCacheKeyFactory : Microsoft.EntityFrameworkCore.Infrastructure.IModelCacheKeyFactory
+        {
+            public object Create(DbContext context, bool designTime)
+            {
+                return string.Join(",", ((EFDbContext)context)._entityTypes);
+            }
         }
 
         /// <summary>

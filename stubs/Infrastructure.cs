@@ -174,7 +174,8 @@ namespace Newtouch.Infrastructure
                             continue;
                         }
                         var item = Activator.CreateInstance<T>();
-                        for (var i = 0; i < reader.FieldCount; i++)
+                        // Last to first, so that a name met twice takes its first column, as the hosts' readers do.
+                        for (var i = reader.FieldCount - 1; i >= 0; i--)
                         {
                             var property = typeof(T).GetProperty(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                             if (property != null && property.CanWrite && !reader.IsDBNull(i))
@@ -228,7 +229,7 @@ namespace Newtouch.Infrastructure
         public static void Compose(IEnumerable<Assembly> parts, params object[] instances)
         {
             var builder = new ContainerBuilder();
-            foreach (var type in parts.SelectMany(a => a.GetTypes()).Where(t => t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && t.GetInterfaces().Any()))
+            foreach (var type in parts.SelectMany(a => a.GetTypes()).Where(t => t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.IsSubclassOf(typeof(Delegate)) && t.GetInterfaces().Any()))
             {
                 builder.RegisterType(type).AsImplementedInterfaces().OnActivated(e => Inject(e.Context, e.Instance));
             }

@@ -44,6 +44,7 @@ namespace FrameworkBase.Repository
                                 continue;
                         }
                     }
+                    else continue;
                     DbContext.Entry(entity).Property(prop.Name).IsModified = true;
                 }
             }

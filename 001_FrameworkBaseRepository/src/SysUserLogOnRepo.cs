@@ -50,7 +50,7 @@ namespace FrameworkBase.Repository
                 logOnModel.UserSecretkey = Guid.NewGuid().ToString().MD5_16().ToUpper();
                 logOnModel.UserPassword = (userPassword.MD5_32().ToUpper() + logOnModel.UserSecretkey).ToUpper().MD5_32().ToUpper();
                 logOnModel.Modify();
-                Update(logOnModel, new string[] { "UserPassword", "ChangePasswordDate" }, null);
+                Update(logOnModel, new string[] { "UserPassword", "UserSecretkey", "ChangePasswordDate" }, null);
             }
         }
     }

@@ -105,7 +105,7 @@ namespace FrameworkBase.DmnService
         public IList<SysUserVO> GetPagintionList(Pagination pagination, string keyword = null)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.Append(@" SELECT * FROM Sys_User user INNER JOIN ");
+            strSql.Append(@" SELECT * FROM Sys_User user ");
             List<SqlParameter> lstParam = new List<SqlParameter>();
 
             if (!keyword.IsEmpty())

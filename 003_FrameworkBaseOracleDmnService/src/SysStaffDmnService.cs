@@ -190,9 +190,9 @@ namespace FrameworkBase.Oracle.DmnService
             StringBuilder builder = new StringBuilder();
             builder.Append(@"SELECT H.*,T1.NAME AS ZHWZMC,T2.NAME AS ZWMC,STAFF2.NAME AS SUPERVISOR_NAME,NVL(T4.ISAPPONLYLOGIN, 0) AS ISAPPONLYLOGIN FROM Sys_Staff H LEFT OUTER JOIN (SELECT STAFF_ID, GROUP_CONCAT(P.`NAME`) AS NAME
                                             From Sys_Staff_Position SP INNER JOIN Sys_Position P ON SP.POSITION_ID=P.ID
-                                            where STAFF_ID = ? GROUP BY STAFF_ID ) T1 ON H.ID= T1.STAFF_ID 
+                                            where STAFF_ID = STAFF_ID GROUP BY STAFF_ID ) T1 ON H.ID= T1.STAFF_ID 
                                             LEFT OUTER JOIN (SELECT T11.STAFF_ID, GROUP_CONCAT(T12.NAME) AS NAME
-                                            From Sys_Staff_Duty T11 INNER JOIN Sys_Duty T12 ON T11.DUTY_ID = T12.ID where T11.STAFF_ID = ? GROUP BY T11.STAFF_ID ) T2 ON H.ID = T2.STAFF_ID
+                                            From Sys_Staff_Duty T11 INNER JOIN Sys_Duty T12 ON T11.DUTY_ID = T12.ID where T11.STAFF_ID = STAFF_ID GROUP BY T11.STAFF_ID ) T2 ON H.ID = T2.STAFF_ID
                                             LEFT OUTER JOIN SYS_STAFF STAFF2 ON H.SUPERVISOR_ID = STAFF2.ID
                                             LEFT OUTER JOIN (
                                                 SELECT S1.ID,nvl(S2.ISAPPLOGIN,0) ISAPPONLYLOGIN FROM (
@@ -208,7 +208,7 @@ namespace FrameworkBase.Oracle.DmnService
             parameters = new List<DbParameter>();
             if (!keyword.IsEmpty())
             {
-                builder.Append(" AND (GH = :GH OR NAME LIKE :NAME OR TEL = :TEL OR PHONE = :PHONE)");
+                builder.Append(" AND (H.GH LIKE :GH OR H.NAME LIKE :GH OR H.TEL LIKE :GH OR H.PHONE LIKE :GH)");
                 parameters.Add(new OracleParameter(":GH", "%" + keyword.Trim() + "%"));
             }
 

@@ -1,8 +1,12 @@
 using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
+using FrameworkBase.MultiOrg.Domain.IRepository;
 using FrameworkBase.MultiOrg.DmnService;
 using Newtouch.Core.Common;
+using Newtouch.Core.Common.Exceptions;
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace FrameworkBase.MultiOrg.DmnService
 {
@@ -11,6 +15,9 @@ namespace FrameworkBase.MultiOrg.DmnService
     /// </summary>
     public sealed class SysModuleDmnService : DmnServiceBase, ISysModuleDmnService
     {
+        private readonly ISysModuleRepo _sysModuleRepo;
+        private readonly ISysRoleAuthorizeRepo _sysRoleAuthorizeRepo;
+
         /// <summary>
         /// 获得菜单列表
         /// </summary>
@@ -18,7 +25,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public IList<SysModuleEntity> GetMenuListByOrg(string orgId)
         { 
-            return null;
+            return _sysModuleRepo.IQueryable(p => p.OrganizeId == orgId).OrderBy(p => p.SortCode).ToList();
         }
 
         /// <summary>
@@ -29,6 +36,20 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public void SubmitForm(SysModuleEntity moduleEntity, string keyValue)
         { 
+            if (!string.IsNullOrEmpty(keyValue))
+            {
+                moduleEntity.ModuleId = keyValue;
+                _sysModuleRepo.DetacheEntity(_sysModuleRepo.FindEntity(keyValue));
+                moduleEntity.Modify(keyValue);
+                // The key is left out of the written columns: EF refuses to mark a key as changed.
+                _sysModuleRepo.Update(moduleEntity, null, new[] { "ModuleId" });
+            }
+            else
+            {
+                moduleEntity.ModuleId = Guid.NewGuid().ToString();
+                moduleEntity.Create();
+                _sysModuleRepo.Insert(moduleEntity);
+            }
         }
 
         /// <summary>
@@ -40,7 +61,20 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <param name="isAdministrator">是否系统管理员</param>
         public IList<SysModuleEntity> GetMenuList(string orgId, IList<string> roleIdList, bool isRoot = false, bool isAdministrator = false)
         {
-            return null;
+            // A system administrator gets the valid menus of every organisation, an organisation's
+            // administrator all of that organisation's, anyone else those granted to the roles.
+            var data = _sysModuleRepo.IQueryable(p => p.zt == "1");
+            if (!isAdministrator)
+            {
+                data = data.Where(p => p.OrganizeId == orgId);
+                if (!isRoot)
+                {
+                    if (roleIdList == null) return null;
+                    var authData = _sysRoleAuthorizeRepo.IQueryable(p => p.zt == "1" && roleIdList.Contains(p.RoleId)).Select(p => p.ItemId);
+                    data = data.Where(p => authData.Contains(p.ModuleId));
+                }
+            }
+            return data.OrderBy(p => p.SortCode).ToList();
         }
 
         /// <summary>
@@ -48,6 +82,11 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public void DeleteModule(string moduleId)
         {
+            if (_sysModuleRepo.IQueryable().Any(p => p.ParentId == moduleId))
+            {
+                throw new FailedException("此模块下存在子模块，无法删除！");
+            }
+            _sysModuleRepo.Delete(p => p.ModuleId == moduleId);
         }
     }
 }

@@ -1,6 +1,7 @@
 using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 
 namespace FrameworkBase.MultiOrg.DmnService
 {
@@ -17,7 +18,10 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public List<SysOrganizeVEntity> GetValidListByParentOrg(string parentOrgId, bool? containsSelf = true)
         {
-            return null;
+            var sql = @"with org as (select * from SysOrganizeV where Id=@parentOrgId and zt='1'
+union all select o.* from SysOrganizeV o join org on o.ParentId=org.Id where o.zt='1')
+select * from org" + (containsSelf == false ? " where Id<>@parentOrgId" : "");
+            return FindList<SysOrganizeVEntity>(sql, new SqlParameter("@parentOrgId", parentOrgId));
         }
 
         /// <summary>
@@ -25,7 +29,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public string GetNameByOrgId(string orgId)
         {
-            return null;
+            return FirstOrDefault<string>("select Name from SysOrganizeV where Id=@orgId", new SqlParameter("@orgId", orgId));
         }
 
         /// <summary>
@@ -34,12 +38,15 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <param name="userId">当前登录账户userId</param>
         public IList<SysOrganizeVEntity> GetMedicalOrganizeListByUserId(string userId)
         {
-            return null;
+            var sql = @"with org as (select o.* from SysOrganizeV o join SysUserV u on u.OrganizeId=o.Id where u.Id=@userId and o.zt='1'
+union all select o.* from SysOrganizeV o join org on o.ParentId=org.Id where o.zt='1')
+select * from org where Category in ('Hospital','Clinic')";
+            return FindList<SysOrganizeVEntity>(sql, new SqlParameter("@userId", userId));
         }
 
         public IList<SysOrganizeVEntity> GetMedicalOrganizeList()
         {
-            return null;
+            return FindList<SysOrganizeVEntity>("select * from SysOrganizeV where zt='1' and Category in ('Hospital','Clinic')");
         }
 
         /// <summary>
@@ -47,7 +54,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public bool IsHospital(string orgId)
         {
-            return true;
+            return GetCategoryByOrgId(orgId) == "Hospital";
         }
 
         /// <summary>
@@ -55,7 +62,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public bool IsClinic(string orgId)
         {
-            return true;
+            return GetCategoryByOrgId(orgId) == "Clinic";
         }
 
         /// <summary>
@@ -63,7 +70,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public bool IsMedicalOrganize(string orgId)
         {
-            return true;
+            return IsHospital(orgId) || IsClinic(orgId);
         }
 
         /// <summary>
@@ -73,8 +80,12 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public string GetCodeByOrgId(string orgId)
         {
-            return null;
+            return FirstOrDefault<string>("select Code from SysOrganizeV where Id=@orgId", new SqlParameter("@orgId", orgId));
         }
 
+        private string GetCategoryByOrgId(string orgId)
+        {
+            return FirstOrDefault<string>("select Category from SysOrganizeV where Id=@orgId", new SqlParameter("@orgId", orgId));
+        }
     }
 }

@@ -3,7 +3,13 @@ using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using FrameworkBase.MultiOrg.Domain.ValueObjects;
 using Newtouch.Core.Common;
+using Newtouch.Core.Common.Exceptions;
+using Newtouch.Infrastructure.EF;
+using Newtouch.Tools;
+using System;
 using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SqlClient;
 
 namespace FrameworkBase.MultiOrg.DmnService
 {
@@ -46,23 +52,54 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public SysUserVEntity CheckLogin(string username, string password)
         {
-            return null;
+            var user = FirstOrDefault<SysUserVEntity>("select top 1 * from SysUserV where (Account = @username or NickName = @username) and zt = '1'", new SqlParameter("@username", username));
+            if (user == null)
+            {
+                throw new FailedException("账户不存在，请重新输入");
+            }
+            using (var db = new EFDbTransaction(_databaseFactory))
+            {
+                var logOn = db.FindEntity<SysUserLogOnEntity>(p => p.UserId == user.Id);
+                // Failures count while each comes within LockTime minutes of the last one; the
+                // ErrorTimes-th locks the account until LockTime minutes after it.
+                if (logOn.LastErrorTime < DateTime.Now.AddMinutes(-LockTime))
+                {
+                    logOn.ErrorTimes = 0;
+                }
+                if (logOn.ErrorTimes >= ErrorTimes)
+                {
+                    throw new FailedException($"密码连续错误{ErrorTimes}次，账户已被锁定，请{LockTime}分钟后再尝试登录");
+                }
+                var passed = Md5.md5((password.ToLower() + logOn.UserSecretkey).ToLower(), 32).ToLower() == logOn.UserPassword;
+                logOn.ErrorTimes = passed ? 0 : logOn.ErrorTimes.GetValueOrDefault() + 1;
+                logOn.LastErrorTime = passed ? null : DateTime.Now;
+                db.Commit();
+                if (!passed)
+                {
+                    throw new FailedException("密码不正确，请重新输入");
+                }
+            }
+            return user;
         }
 
         public bool CheckStaffIsBelongDuty(string staffId, string dutyCode)
         {
-            return true;
+            return FirstOrDefault<int>("select count(1) from SysStaffDuty where StaffId = @staffId and DutyCode = @dutyCode",
+                new SqlParameter("@staffId", staffId), new SqlParameter("@dutyCode", dutyCode)) > 0;
 
         }
 
         public string GetLanguageTypeByUserId(string userId)
         {
-            return null;
+            return FirstOrDefault<string>("select LanguageType from SysUserV where Id = @userId", new SqlParameter("@userId", userId));
         }
 
         public IList<SysUserStaffVO> GetSatffVOListByOrg(string orgId, string keyword = null)
         {
-            return null;
+            var sql = @"select u.Id UserId, u.Account, s.StaffId, s.gh, s.Name StaffName from SysUserV u
+                        join SysUserStaff us on us.UserId = u.Id join V_Sys_StaffInfo s on s.StaffId = us.StaffId
+                        where u.OrganizeId = @orgId and (@keyword = '' or s.gh like '%' + @keyword + '%' or s.Name like '%' + @keyword + '%')";
+            return FindList<SysUserStaffVO>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@keyword", keyword ?? ""));
         }
 
         /// <summary>
@@ -71,7 +108,8 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public IList<StaffSearchReusltDTO> GetSatffList(string orgId, string keyword = null)
         {
-            return null;
+            var sql = "select StaffId, gh, Name, DepartmentCode from V_Sys_StaffInfo where OrganizeId = @orgId and (@keyword = '' or gh like '%' + @keyword + '%' or Name like '%' + @keyword + '%')";
+            return FindList<StaffSearchReusltDTO>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@keyword", keyword ?? ""));
         }
 
         /// <summary>
@@ -79,7 +117,9 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public List<SysDutyStaffVO> GetStaffByDutyCode(string orgId, string dutyCode, string keyword = null)
         {
-            return null;
+            var sql = @"select StaffId, gh, StaffName, DutyCode, DutyName from SysStaffDutyComplexV where OrganizeId = @orgId
+                        and (@dutyCode = '' or DutyCode = @dutyCode) and (@keyword = '' or gh like '%' + @keyword + '%' or StaffName like '%' + @keyword + '%')";
+            return FindList<SysDutyStaffVO>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@dutyCode", dutyCode ?? ""), new SqlParameter("@keyword", keyword ?? ""));
         }
 
         /// <summary>
@@ -90,7 +130,7 @@ namespace FrameworkBase.MultiOrg.DmnService
             // A call with two string arguments, such as GetStaffByDutyCode(orgId, x), binds to
             // this overload because it needs no default filled in. So x is taken as keyword, not
             // as dutyCode; pass three arguments or name dutyCode to reach the other overload.
-            return null;
+            return GetStaffByDutyCode(orgId, null, keyword);
         }
 
         /// <summary>
@@ -98,7 +138,8 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public IList<SysStaffDutyComplexVEntity> GetStaffDutyListByOrganizeId(string orgId, string staffId = null)
         {
-            return null;
+            return FindList<SysStaffDutyComplexVEntity>("select * from SysStaffDutyComplexV where OrganizeId = @orgId and (@staffId = '' or StaffId = @staffId)",
+                new SqlParameter("@orgId", orgId), new SqlParameter("@staffId", staffId ?? ""));
         }
 
         /// <summary>
@@ -106,12 +147,14 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public List<string> GetStaffIdListByDutyAndParentOrg(string parentOrgId, string dutyCode)
         {
-            return null;
+            var sql = @"with org as (select Id from SysOrganizeV where Id = @parentOrgId union all select o.Id from SysOrganizeV o join org on o.ParentId = org.Id)
+                        select distinct StaffId from SysStaffDutyComplexV where DutyCode = @dutyCode and OrganizeId in (select Id from org)";
+            return FindList<string>(sql, new SqlParameter("@parentOrgId", parentOrgId), new SqlParameter("@dutyCode", dutyCode));
         }
 
         public IList<SysStaffVEntity> GetStaffListByOrg(string orgId)
         {
-            return null;
+            return FindList<SysStaffVEntity>("select * from V_Sys_StaffInfo where OrganizeId = @orgId", new SqlParameter("@orgId", orgId));
         }
 
 
@@ -121,7 +164,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public IList<SysStaffVEntity> GetStaffListByUserId(string userId)
         {
-            return null;
+            return FindList<SysStaffVEntity>("select s.* from V_Sys_StaffInfo s join SysUserStaff us on us.StaffId = s.StaffId where us.UserId = @userId", new SqlParameter("@userId", userId));
         }
 
         /// <summary>
@@ -129,6 +172,17 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public void RevisePassword(string userPassword, string userId)
         {
+            using (var db = new EFDbTransaction(_databaseFactory))
+            {
+                var logOn = db.FindEntity<SysUserLogOnEntity>(p => p.UserId == userId);
+                if (logOn == null)
+                {
+                    db.Insert(logOn = new SysUserLogOnEntity { UserId = userId });
+                }
+                logOn.UserSecretkey = Md5.md5(Guid.NewGuid().ToString(), 16).ToLower();
+                logOn.UserPassword = Md5.md5((Md5.md5(userPassword, 32).ToLower() + logOn.UserSecretkey).ToLower(), 32).ToLower();
+                db.Commit();
+            }
         }
 
         /// <summary>
@@ -140,7 +194,8 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// <returns></returns>
         public IList<SysUserVO> GetPagintionUserList(Pagination pagination, string organizeId, string keyword = null)
         {
-            return null;
+            var sql = "select Id, Account, NickName, Name, zt from SysUserV where OrganizeId = @orgId and (@keyword = '' or Account like '%' + @keyword + '%' or Name like '%' + @keyword + '%')";
+            return QueryWithPage<SysUserVO>(sql, pagination, new DbParameter[] { new SqlParameter("@orgId", organizeId), new SqlParameter("@keyword", keyword ?? "") });
         }
 
         /// <summary>
@@ -148,7 +203,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public string GetNameByAccount(string account, string orgId)
         {
-            return null;
+            return FirstOrDefault<string>("select Name from SysUserV where Account = @account and OrganizeId = @orgId", new SqlParameter("@account", account), new SqlParameter("@orgId", orgId));
         }
 
         /// <summary>
@@ -156,7 +211,8 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public List<SysDepartmentVEntity> SelectUserDepartment(string userCode, string organizeId)
         {
-            return null;
+            var sql = "select d.* from SysDepartmentV d join V_Sys_StaffInfo s on s.DepartmentCode = d.BMDM and s.OrganizeId = d.orgId where s.gh = @userCode and s.OrganizeId = @orgId";
+            return FindList<SysDepartmentVEntity>(sql, new SqlParameter("@userCode", userCode), new SqlParameter("@orgId", organizeId));
         }
 
         /// <summary>
@@ -164,8 +220,9 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public SysUserVEntity MsSsoLogin(string msEmaile, string organizeId)
         {
-            return null;
-           
+            var sql = @"select top 1 u.* from SysUserV u join SysUserStaff us on us.UserId = u.Id join V_Sys_StaffInfo s on s.StaffId = us.StaffId
+                        where s.Email = @email and u.OrganizeId = @orgId and u.zt = '1'";
+            return FirstOrDefault<SysUserVEntity>(sql, new SqlParameter("@email", msEmaile), new SqlParameter("@orgId", organizeId));
         }
 
         /// <summary>
@@ -173,7 +230,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public SysUserVEntity MsSso(string account, string pwd)
         {
-            return null;
+            return CheckLogin(account, pwd);
         }
     }
 

@@ -4,6 +4,7 @@ using FrameworkBase.MultiOrg.Domain.ValueObjects;
 using Newtouch.Common.Model;
 using Newtouch.Core.Common;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 
 namespace FrameworkBase.MultiOrg.DmnService
 {
@@ -15,17 +16,20 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public FirstSecondThird GetTTItem(string orgId, string code, string itemCode, string TTMark)
         {
-            return null;
+            var item = GetTTItem(orgId, code, TTMark).Find(p => p.ItemCode == itemCode);
+            return item == null ? null : new FirstSecondThird { First = item.ItemCode, Second = item.TTItemCode, Third = item.TTItemName };
         }
 
         public List<TTCataloguesComparisonDetailEntity> GetTTItem(string orgId, string code, string TTMark)
         {
-            return null;
+            var sql = @"select d.* from TTCataloguesComparisonDetail d join TTCataloguesComparisonMain m on m.Id=d.MainId
+where m.OrganizeId=@orgId and m.Code=@code and m.TTMark=@TTMark and m.zt='1' and d.zt='1'";
+            return FindList<TTCataloguesComparisonDetailEntity>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@code", code), new SqlParameter("@TTMark", TTMark));
         }
 
         public IList<TTCataloguesComparisonMainEntity> GetValidMainList(string orgId)
         {
-            return null;
+            return FindList<TTCataloguesComparisonMainEntity>("select * from TTCataloguesComparisonMain where OrganizeId=@orgId and zt='1'", new SqlParameter("@orgId", orgId));
         }
 
         /// <summary>
@@ -33,7 +37,7 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         public IList<TTCataloguesComparisonDetailEntity> GetDetailListByOrgId(string orgId)
         {
-            return null;
+            return FindList<TTCataloguesComparisonDetailEntity>("select * from TTCataloguesComparisonDetail where OrganizeId=@orgId", new SqlParameter("@orgId", orgId));
         }
     }
 }

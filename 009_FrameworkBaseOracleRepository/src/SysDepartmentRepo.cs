@@ -80,7 +80,7 @@ namespace FrameworkBase.Oracle.Repository
 
         public string GetNameByCode(string code)
         {
-            const string Sql = @"select F_NAME&' '&F_CODE F_NAME from T_SYS_DEPARTMENT where f_code=:f_code";
+            const string Sql = @"select F_NAME||' '||F_CODE F_NAME from T_SYS_DEPARTMENT where f_code=:f_code";
 
             return this.FirstOrDefault<string>(Sql, new OracleParameter(":f_code", code));
         }

@@ -33,7 +33,7 @@ namespace FrameworkBase.Oracle.Repository
             // A null or empty keyword adds no filter and lists the whole category.
             if (!string.IsNullOrEmpty(keyword))
             {
-                stringBuilder.Append(" AND (t.Code  = @keyword or t.Name = @keyword ) ");
+                stringBuilder.Append(" AND (t.Code  like @keyword or t.Name like @keyword ) ");
                 list.Add(new OracleParameter("@keyword", $"{keyword}%"));
             }
             return FindList<SysItemsDataEntity>(stringBuilder.ToString(), list?.ToArray());

@@ -97,9 +97,9 @@ namespace FrameworkBase.Application.Implementation
             List<SysRoleAuthorizeEntity> roleAuthorizeList = _sysRoleAuthorizeRepo.IQueryable(t => t.zt == "0" && roleIdList.Contains(t.RoleId)).ToList();
             foreach (SysRoleAuthorizeEntity item in roleAuthorizeList)
             {
-                // A grant whose FunctionId names no active module is skipped, so a disabled module
+                // A grant whose ItemId names no active module is skipped, so a disabled module
                 // grants its action to no role.
-                var moduleEntity = moduleList.Find(t => t.Id == item.FunctionId);
+                var moduleEntity = moduleList.Find(t => t.Id == item.ItemId);
                 if(moduleEntity != null)
                 {
                     authorizeUrlList.Add(new AuthorizeActionModel() { authorizeurl =moduleEntity.AuthorizeUrl, moduleid=moduleEntity.Id });

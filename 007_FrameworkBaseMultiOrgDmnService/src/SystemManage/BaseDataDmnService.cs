@@ -3,6 +3,7 @@ using FrameworkBase.MultiOrg.Domain.Entity;
 using FrameworkBase.MultiOrg.Domain.IDomainServices;
 using Newtouch.Core.Common;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using FrameworkBase.MultiOrg.Domain.ValueObjects;
 
 namespace FrameworkBase.MultiOrg.DmnService.SystemManage
@@ -18,7 +19,9 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SfxmYpSelectResultVO> SelectSfxmYp(SelectSfxmYpFilterDTO reqDto)
         {
-            return null;
+            var sql = @"select 'sfxm' Type, sfxmCode Code, sfxmmc Name, py, dw, dj from SysChargeItemV where OrganizeId=@orgId and zt='1' and (sfxmmc like @keyword or py like @keyword)
+union all select 'yp', ypCode, ypmc, py, dw, dj from SysMedicineComplexV where OrganizeId=@orgId and zt='1' and (ypmc like @keyword or py like @keyword)";
+            return FindList<SfxmYpSelectResultVO>(sql, new SqlParameter("@orgId", reqDto.OrgId), new SqlParameter("@keyword", "%" + reqDto.Keyword + "%"));
         }
 
         /// <summary>
@@ -27,7 +30,9 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysWardVO> GetWardListByStaffGh(string gh, string orgId)
         {
-            return null;
+            var sql = @"select distinct w.bqCode, w.bqmc from SysWardV w join V_Sys_StaffInfo s on s.OrganizeId=w.OrganizeId and s.DepartmentCode=w.ksCode
+where s.OrganizeId=@orgId and s.gh=@gh and w.zt='1'";
+            return FindList<SysWardVO>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@gh", gh));
         }
 
         /// <summary>
@@ -36,7 +41,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysMedicineUsageVEntity> GetMediUsageList()
         {
-            return null;
+            return FindList<SysMedicineUsageVEntity>("select * from SysMedicineUsageV where zt='1'");
         }
 
         /// <summary>
@@ -45,7 +50,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysMedicineFormulationUsageVEntity> GetMediFormlUsageList()
         {
-            return null;
+            return FindList<SysMedicineFormulationUsageVEntity>("select * from SysMedicineFormulationUsageV where zt='1'");
         }
 
         /// <summary>
@@ -55,11 +60,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysMedicalOrderFrequencyVEntity> GetOrderFrequencyList(string orgId)
         {
-            // An empty list, not null, is returned here, so callers can enumerate the result
-            // without a null check.
-            var defaultList = new List<SysMedicalOrderFrequencyVEntity>();
-
-            return defaultList;
+            return FindList<SysMedicalOrderFrequencyVEntity>("select * from SysMedicalOrderFrequencyV where OrganizeId=@orgId and zt='1'", new SqlParameter("@orgId", orgId));
         }
 
         /// <summary>
@@ -68,7 +69,8 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysDepartmentVEntity> GetSfxmZxksList(string orgId, string sfxmCode)
         {
-            return null;
+            var sql = "select d.* from SysDepartmentV d join SysChargeItemZxks z on z.OrganizeId=d.orgId and z.zxks=d.BMDM where z.OrganizeId=@orgId and z.sfxmCode=@sfxmCode";
+            return FindList<SysDepartmentVEntity>(sql, new SqlParameter("@orgId", orgId), new SqlParameter("@sfxmCode", sfxmCode));
         }
 
         /// <summary>
@@ -76,7 +78,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// </summary>
         public SysMedicineComplexVEntity GetYpDetails(string orgId, string ypCode)
         {
-            return null;
+            return FirstOrDefault<SysMedicineComplexVEntity>("select * from SysMedicineComplexV where OrganizeId=@orgId and ypCode=@ypCode", new SqlParameter("@orgId", orgId), new SqlParameter("@ypCode", ypCode));
         }
 
         /// <summary>
@@ -85,7 +87,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// <returns></returns>
         public IList<SysNationVEntity> GetmzList()
         {
-            return null;
+            return FindList<SysNationVEntity>("select * from SysNationV where zt='1'");
         }
 
         /// <summary>
@@ -93,7 +95,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// </summary>
         public IList<SysChargeCategoryVEntity> SelectSfdl(string organizeId)
         {
-            return null;
+            return FindList<SysChargeCategoryVEntity>("select * from SysChargeCategoryV where OrganizeId=@orgId and zt='1'", new SqlParameter("@orgId", organizeId));
         }
 
         /// <summary>
@@ -101,7 +103,7 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         /// </summary>
         public IList<SysChargeItemVEntity> SelectSfxm(string sfdlCode, string organizeId)
         {
-            return null;
+            return FindList<SysChargeItemVEntity>("select * from SysChargeItemV where OrganizeId=@orgId and sfdlCode=@sfdlCode and zt='1'", new SqlParameter("@orgId", organizeId), new SqlParameter("@sfdlCode", sfdlCode));
         }
     }
 }

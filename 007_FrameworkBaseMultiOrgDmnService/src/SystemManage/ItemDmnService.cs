@@ -5,6 +5,7 @@ using FrameworkBase.MultiOrg.Domain.IRepository;
 using Newtouch.Infrastructure.EF;
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
 
 namespace FrameworkBase.MultiOrg.DmnService.SystemManage
@@ -23,32 +24,44 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         [Obsolete("新版本不区分TopOrgId，区分OrgId,instead by GetItemsDetailListByOrgId")]
         public IList<SysItemsDetailVEntity> GetItemsDetailListByTopOrg(string topOrgId, string zt = null)
         {
-            return null;
+            return GetItemsDetailListByOrgId(topOrgId, zt);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [Obsolete("新版本不区分TopOrgId，区分OrgId,instead by GetItemsDetailListByOrgIdAndItemCode")]
         public IList<SysItemsDetailVEntity> GetItemsDetailListByTopOrgAndItemCode(string topOrgId, string code, string zt = null)
         {
-            return null;
+            return GetItemsDetailListByOrgIdAndItemCode(topOrgId, code, zt);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<SysItemsDetailVEntity> GetItemsDetailListByOrgId(string orgId, string zt = null)
         {
-            return null;
+            return GetItemsDetailListByOrgIdAndItemCode(orgId, null, zt);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<SysItemsDetailVEntity> GetItemsDetailListByOrgIdAndItemCode(string orgId, string code, string zt = null)
         {
-            return null;
+            var sql = "select * from SysItemsDetailV where OrganizeId=@orgId";
+            var pList = new List<SqlParameter> { new SqlParameter("@orgId", orgId) };
+            if (code != null)
+            {
+                sql += " and ItemCode=@code";
+                pList.Add(new SqlParameter("@code", code));
+            }
+            if (!string.IsNullOrWhiteSpace(zt))
+            {
+                sql += " and zt=@zt";
+                pList.Add(new SqlParameter("@zt", zt));
+            }
+            return FindList<SysItemsDetailVEntity>(sql, pList.ToArray());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<SysItemsVEntity> GetValidItemTypeList()
         {
-            return null;
+            return FindList<SysItemsVEntity>("select * from SysItemsV where zt='1'");
         }
     }
 }

@@ -4,6 +4,7 @@ using FrameworkBase.MultiOrg.Domain.IRepository;
 using FrameworkBase.MultiOrg.DmnService;
 using Newtouch.Infrastructure.EF;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
 
 namespace FrameworkBase.MultiOrg.DmnService.SystemManage
@@ -17,13 +18,20 @@ namespace FrameworkBase.MultiOrg.DmnService.SystemManage
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<SysConfigEntity> GetAllConfigs(string keyword, string orgId)
         {
-            return null;
+            var sql = "select * from SysConfig where OrganizeId=@orgId";
+            var pList = new List<SqlParameter> { new SqlParameter("@orgId", orgId) };
+            if (!string.IsNullOrWhiteSpace(keyword))
+            {
+                sql += " and (Code like '%'+@keyword+'%' or Name like '%'+@keyword+'%')";
+                pList.Add(new SqlParameter("@keyword", keyword));
+            }
+            return FindList<SysConfigEntity>(sql, pList.ToArray());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<SysConfigEntity> GetConfigForm(string configId)
         {
-            return null;
+            return FindList<SysConfigEntity>("select * from SysConfig where Id=@configId", new SqlParameter("@configId", configId));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace FrameworkBase.Domain.Entity
         public DateTime? ModifyDate { get; set; }
         public string DeleteId { get; set; }
         public DateTime? DeleteDate { get; set; }
-        public bool? IsDeleted { get; set; }
+        public bool IsDeleted { get; set; }
 
         /// <summary>
         /// The duties with their columns also under the F_ names that a WHERE clause appended to it uses.

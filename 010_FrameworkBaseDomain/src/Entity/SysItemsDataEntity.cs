@@ -18,7 +18,7 @@ namespace FrameworkBase.Domain.Entity
         public string Remark { get; set; }
         public string Description { get; set; }
         public int? SortCode { get; set; }
-        public bool? DeleteMark { get; set; }
+        public bool DeleteMark { get; set; }
         public bool? IsValid { get; set; }
     }
 }

@@ -15,7 +15,7 @@ namespace FrameworkBase.Domain.Entity
         public int? px { get; set; }
         public bool? IsAuthorize { get; set; }
         public string AuthorizeUrl { get; set; }
-        public bool? DeleteMark { get; set; }
+        public bool DeleteMark { get; set; }
         public string AddUser { get; set; }
         public DateTime? AddDate { get; set; }
         public string EnCode { get; set; }

@@ -10,7 +10,6 @@ namespace FrameworkBase.Domain.Entity
         public string RoleId { get; set; }
         public string ItemId { get; set; }
         public int? ItemType { get; set; }
-        public string FunctionId { get; set; }
         public string zt { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace FrameworkBase.Domain.Entity
         public string RoleId { get; set; }
         public string SortCode { get; set; }
         public string CreateUserId { get; set; }
-        public bool? IsDeleted { get; set; }
-        public bool? BasicData { get; set; }
+        public bool IsDeleted { get; set; }
+        public bool BasicData { get; set; }
     }
 }

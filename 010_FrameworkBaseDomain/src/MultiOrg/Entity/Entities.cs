@@ -39,6 +39,10 @@ namespace FrameworkBase.MultiOrg.Domain.Entity
         public string Code { get; set; }
         public string Name { get; set; }
         public int? Sort { get; set; }
+        public string CreatorId { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public string ModifyUserId { get; set; }
     }
 
     /// <summary>
@@ -50,6 +54,9 @@ namespace FrameworkBase.MultiOrg.Domain.Entity
         public string OrganizeId { get; set; }
         public string gh { get; set; }
         public string Name { get; set; }
+        public string StaffId { get; set; }
+        public string Email { get; set; }
+        public string DepartmentCode { get; set; }
     }
 
     [Table("V_SYSTCMSYNDROME")]
@@ -68,30 +75,17 @@ namespace FrameworkBase.MultiOrg.Domain.Entity
         public string OrganizeId { get; set; }
         public string EnCode { get; set; }
         public string zt { get; set; }
+        public string ParentId { get; set; }
+        public string FullName { get; set; }
+        public int? SortCode { get; set; }
     }
 
     [Table("SysRoleAuthorize")]
     public class SysRoleAuthorizeEntity : IEntity<SysRoleAuthorizeEntity>
     {
+        public string Id { get; set; }
         public string RoleId { get; set; }
         public string ItemId { get; set; }
         public string zt { get; set; }
     }
-
-    // Named by the domain services' signatures only; members and mapping come with their jobs.
-    public class SysOrganizeVEntity { }
-    public class SysUserVEntity { }
-    public class SysStaffDutyComplexVEntity { }
-    public class SysMedicineUsageVEntity { }
-    public class SysMedicineFormulationUsageVEntity { }
-    public class SysMedicalOrderFrequencyVEntity { }
-    public class SysMedicineComplexVEntity { }
-    public class SysNationVEntity { }
-    public class SysChargeCategoryVEntity { }
-    public class SysChargeItemVEntity { }
-    public class SysItemsDetailVEntity { }
-    public class SysItemsVEntity { }
-    public class SysConfigEntity { }
-    public class TTCataloguesComparisonMainEntity { }
-    public class TTCataloguesComparisonDetailEntity { }
 }
