@@ -65,7 +65,7 @@ namespace FrameworkBase.Repository
             var value = GetValueByCode(code);
             if (value == "1" || value == "yes")
             {
-                return value == "1";
+                return true;
             }
             // "no" and "true" match after trimming and ignoring case; "0" is not matched anywhere
             // and returns defaultValue.

@@ -64,10 +64,10 @@ namespace FrameworkBase.Oracle.Repository
         public bool? GetBoolValueByCode(string code, bool? defaultValue = null)
         {
             var strValue = GetValueByCode(code);
-            // Exact "true" is matched first. Trimmed, case-insensitive "true"/"false" follow, so "
+            // Exact "true" or "1" is matched first. Trimmed, case-insensitive "true"/"false" follow, so "
             // TRUE " gives true.
             if (strValue == "true" || strValue == "1")
-                return strValue == "true";
+                return true;
             else if (!string.IsNullOrEmpty(strValue) && strValue.Trim().ToLower() == "false")
                 return false;
             else if (!string.IsNullOrEmpty(strValue) && strValue.Trim().ToLower() == "true")

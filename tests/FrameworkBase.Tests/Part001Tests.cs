@@ -35,13 +35,14 @@ namespace FrameworkBase.Tests
         [Fact]
         public void SysConfigRepo_reads_and_saves()
         {
-            var db = Compose("insert into SysConfig (Id, Code, Value, Remark, zt) values ('1','N','7','r','1'),('2','B',' No ','','1'),('3','T','TRUE','','1'),('4','X','9','r','0')");
+            var db = Compose("insert into SysConfig (Id, Code, Value, Remark, zt) values ('1','N','7','r','1'),('2','B',' No ','','1'),('3','T','TRUE','','1'),('4','X','9','r','0'),('5','Y','yes','','1')");
             var repo = Composition.Get<ISysConfigRepo>();
 
             Assert.Null(repo.GetByCode("X"));
             Assert.Equal("", repo.GetValueByCode("X"));
             Assert.Equal(7, repo.GetIntValueByCode("N"));
             Assert.False(repo.GetBoolValueByCode("B"));
+            Assert.True(repo.GetBoolValueByCode("Y") == true && repo.GetBoolValueByCode("T") == true);
             Assert.Null(repo.GetBoolValueByCode("N"));
             Assert.Equal(new[] { "1", "3" }, repo.GetList("r").Select(p => p.Id).OrderBy(p => p));
             Assert.Throws<FailedException>(() => repo.SubmitForm(new SysConfigEntity { Code = "X" }, null));
