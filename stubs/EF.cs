@@ -46,16 +46,26 @@ namespace Newtouch.Infrastructure.EF
         /// </summary>
         internal IDbContextTransaction UnitOfWork { get; set; }
 
+        /// <summary>
+        /// A save, whether it succeeds or fails, leaves no entity tracked for the next call.
+        /// </summary>
         public override int SaveChanges(bool acceptAllChangesOnSuccess)
         {
-            var count = base.SaveChanges(acceptAllChangesOnSuccess);
-            if (UnitOfWork != null)
+            try
             {
-                UnitOfWork.Commit();
-                UnitOfWork.Dispose();
-                UnitOfWork = null;
+                var count = base.SaveChanges(acceptAllChangesOnSuccess);
+                if (UnitOfWork != null)
+                {
+                    UnitOfWork.Commit();
+                    UnitOfWork.Dispose();
+                    UnitOfWork = null;
+                }
+                return count;
             }
-            return count;
+            finally
+            {
+                ChangeTracker.Clear();
+            }
         }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)

@@ -30,6 +30,10 @@ namespace FrameworkBase.Tests
 
             Assert.Equal("20", repo.GetValueByCode("PAGE_SIZE"));
             Assert.Equal(1L, Composition.Execute(db, "select count(*) from SysConfig where Code='PAGE_SIZE'"));
+            var id = repo.GetByCode("PAGE_SIZE").Id;
+            repo.SubmitForm(new SysConfigEntity { Code = "PAGE_SIZE", Value = "25", zt = "1" }, id);
+            repo.SubmitForm(new SysConfigEntity { Code = "PAGE_SIZE", Value = "30", zt = "1" }, id);
+            Assert.Equal("30", repo.GetValueByCode("PAGE_SIZE"));
         }
 
         [Fact]
