@@ -25,7 +25,7 @@ namespace FrameworkBase.Oracle.Repository
         /// <returns></returns>
         public SysConfigEntity GetByCode(string code)
         {
-            return IQueryable().FirstOrDefault(i => i.Code == code && i.zt == "0");
+            return IQueryable().FirstOrDefault(i => i.Code == code && i.zt == "1");
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace FrameworkBase.Oracle.Repository
         /// <returns></returns>
         public string GetValueByCode(string code)
         {
-            // Only active rows (zt "0") count. Never returns null: a missing setting or a null
+            // Only active rows (zt "1") count. Never returns null: a missing setting or a null
             // value gives "".
-            return IQueryable().Where(i => i.Code == code && i.zt == "0").Select(i => i.Value).FirstOrDefault() ?? "";
+            return IQueryable().Where(i => i.Code == code && i.zt == "1").Select(i => i.Value).FirstOrDefault() ?? "";
         }
 
         /// <summary>

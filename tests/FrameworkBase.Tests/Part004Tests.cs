@@ -1,7 +1,8 @@
 using FrameworkBase.MultiOrg.Application.Implementation;
 using FrameworkBase.MultiOrg.Application.Interface;
 using FrameworkBase.MultiOrg.Domain.Entity;
-using FrameworkBase.MultiOrg.Domain.IRepository;
+using FrameworkBase.MultiOrg.Domain.IDomainServices;
+using FrameworkBase.MultiOrg.DmnService;
 using FrameworkBase.MultiOrg.Repository.SystemManage;
 using Newtouch.Common.Operator;
 using Xunit;
@@ -10,13 +11,16 @@ namespace FrameworkBase.Tests
 {
     public class Part004Tests
     {
+        /// <summary>
+        /// Role r1 is saved through 007's SubmitRole with grants on m1..m5; m4 is disabled, and so
+        /// is the grant on m5.
+        /// </summary>
         private static IRoleAuthorizeApp Compose(string orgId)
         {
-            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysModuleRepo), typeof(RoleAuthorizeApp));
-            Composition.Execute(db, "insert into SysModule (ModuleId, OrganizeId, EnCode, zt) values ('m1',null,'Edit?type=1','true'), ('m2','o1','Audit','true'), ('m3','o2','Print','true'), ('m4',null,'Delete','false'), ('m5',null,'Export','true')");
-            var repo = Composition.Get<ISysRoleAuthorizeRepo>();
-            foreach (var m in new[] { "m1", "m2", "m3", "m4", "m5" })
-                repo.Insert(new SysRoleAuthorizeEntity { Id = m, RoleId = "r1", ItemId = m, zt = m == "m5" ? "false" : "true" });
+            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysModuleRepo), typeof(RoleAuthorizeApp), typeof(UserRoleAuthDmnService));
+            Composition.Execute(db, "insert into SysModule (ModuleId, OrganizeId, EnCode, zt) values ('m1',null,'Edit?type=1','1'), ('m2','o1','Audit','1'), ('m3','o2','Print','1'), ('m4',null,'Delete','0'), ('m5',null,'Export','1')");
+            Composition.Get<IUserRoleAuthDmnService>().SubmitRole(new SysRoleEntity { Id = "r1", OrganizeId = "o1" }, new[] { "m1", "m2", "m3", "m4", "m5" }, null);
+            Composition.Execute(db, "update SysRoleAuthorize set zt = '0' where ItemId = 'm5'");
             OperatorProvider.Current = new OperatorModel { UserId = "u1", orgId = orgId };
             return Composition.Get<IRoleAuthorizeApp>();
         }

@@ -16,8 +16,8 @@ namespace FrameworkBase.Tests
         private static IRoleAuthorizeApp Compose()
         {
             var db = Composition.Compose(Schema, typeof(Repository.SysModuleRepo), typeof(RoleAuthorizeApp));
-            Composition.Execute(db, "insert into SysModule (Id, zt, DeleteMark, AuthorizeUrl) values ('m1','0',0,'/Sys/User/Edit?id=1'), ('m2','1',0,'/Sys/User/Delete'), ('m3','0',0,'/Sys/Role/Edit');"
-                + "insert into SysRoleAuthorize (Id, RoleId, ItemId, zt) values ('a1','r1','m1','0'), ('a2','r1','m2','0'), ('a3','r1','m3','1');");
+            Composition.Execute(db, "insert into SysModule (Id, zt, DeleteMark, AuthorizeUrl) values ('m1','1',0,'/Sys/User/Edit?id=1'), ('m2','0',0,'/Sys/User/Delete'), ('m3','1',0,'/Sys/Role/Edit');"
+                + "insert into SysRoleAuthorize (Id, RoleId, ItemId, zt) values ('a1','r1','m1','1'), ('a2','r1','m2','1'), ('a3','r1','m3','0');");
             return Composition.Get<IRoleAuthorizeApp>();
         }
 

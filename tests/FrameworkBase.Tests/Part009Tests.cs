@@ -35,9 +35,9 @@ namespace FrameworkBase.Tests
         public void Config()
         {
             var repo = Get<ISysConfigRepo>("insert into t_area_base values ('AR1','Area','d','0',3),('AR2','X','d','0',2)");
-            repo.SubmitForm(new SysConfigEntity { Code = "AN", Value = "7", zt = "0" }, null);
-            repo.SubmitForm(new SysConfigEntity { Code = "AB", Value = "1", zt = "1" }, null);
-            repo.SubmitForm(new SysConfigEntity { Code = "AO", Value = "1", zt = "0" }, null);
+            repo.SubmitForm(new SysConfigEntity { Code = "AN", Value = "7", zt = "1" }, null);
+            repo.SubmitForm(new SysConfigEntity { Code = "AB", Value = "1", zt = "0" }, null);
+            repo.SubmitForm(new SysConfigEntity { Code = "AO", Value = "1", zt = "1" }, null);
 
             Assert.Throws<FailedException>(() => repo.SubmitForm(new SysConfigEntity { Code = "AN" }, null));
             Assert.Equal(7, repo.GetIntValueByCode("AN"));

@@ -89,12 +89,12 @@ namespace FrameworkBase.Application.Implementation
         private List<AuthorizeActionModel> QueryMyAuthorize(IList<string> roleIdList)
         {
             List<AuthorizeActionModel> authorizeUrlList = new List<AuthorizeActionModel>();
-            // Loads all active modules (zt "0") into memory, because each grant is looked up by Id
+            // Loads all active modules (zt "1") into memory, because each grant is looked up by Id
             // in the loop below.
-            List<SysModuleEntity> moduleList = _sysModuleRepo.IQueryable(t => t.zt == "0").ToList();
+            List<SysModuleEntity> moduleList = _sysModuleRepo.IQueryable(t => t.zt == "1").ToList();
             // Gets the active grants for any of the roles. A function granted to several of the
             // roles yields duplicate entries, which does not change the match result.
-            List<SysRoleAuthorizeEntity> roleAuthorizeList = _sysRoleAuthorizeRepo.IQueryable(t => t.zt == "0" && roleIdList.Contains(t.RoleId)).ToList();
+            List<SysRoleAuthorizeEntity> roleAuthorizeList = _sysRoleAuthorizeRepo.IQueryable(t => t.zt == "1" && roleIdList.Contains(t.RoleId)).ToList();
             foreach (SysRoleAuthorizeEntity item in roleAuthorizeList)
             {
                 // A grant whose ItemId names no active module is skipped, so a disabled module

@@ -92,13 +92,13 @@ namespace FrameworkBase.MultiOrg.Application.Implementation
         private List<AuthorizeActionModel> QueryRoleAuthorizeActionModelByRole(IList<string> roles, string orgs)
         {
             List<AuthorizeActionModel> list = new List<AuthorizeActionModel>();
-            // Takes active modules (zt "true") that are either shared (null OrganizeId) or belong
+            // Takes active modules (zt "1") that are either shared (null OrganizeId) or belong
             // to this organisation. Modules of other organisations never count.
-            var modules = _ModulesRepo.IQueryable(t => t.zt == "true" && (t.OrganizeId == null || t.OrganizeId == orgs)).ToList();
+            var modules = _ModulesRepo.IQueryable(t => t.zt == "1" && (t.OrganizeId == null || t.OrganizeId == orgs)).ToList();
             var moduleIds = modules.Select(p => p.ModuleId).ToList();
             // Keeps only active grants of the given roles on those modules. Grants on any other
             // item are dropped here.
-            var roleAuthorizeList = _RoleAuthorizeRepo.IQueryable(t => t.zt == "true" && roles.Contains(t.RoleId) && moduleIds.Contains(t.ItemId)).ToList();
+            var roleAuthorizeList = _RoleAuthorizeRepo.IQueryable(t => t.zt == "1" && roles.Contains(t.RoleId) && moduleIds.Contains(t.ItemId)).ToList();
             foreach (var item in roleAuthorizeList)
             {
                 // Each grant yields one entry, so a module granted by several roles appears more
