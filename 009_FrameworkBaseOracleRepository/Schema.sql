@@ -19,7 +19,7 @@ CREATE TABLE sys_org (orgid TEXT PRIMARY KEY, orgfullname TEXT);
 CREATE TABLE Sys_Position (ID TEXT PRIMARY KEY, NAME TEXT);
 CREATE TABLE Sys_Staff_Position (STAFF_ID TEXT, POSITION_ID TEXT);
 CREATE VIEW t_sys_config AS SELECT Code AS cid, Value AS carea_name, Description AS cdesc, zt FROM SysConfig;
-CREATE VIEW T_SYS_DEPARTMENT AS SELECT * FROM SysDepartment;
+CREATE VIEW T_SYS_DEPARTMENT AS SELECT Id, Code, Name, ParentId, SortCode, CompanyId, Status, F_EnCode, Code AS F_Code, Name AS F_Name, F_Nature, F_Manager, F_Status, F_DeleteMark, F_EnabledMark FROM SysDepartment;
 CREATE VIEW Sys_Duty AS SELECT * FROM SysDuty;
 CREATE VIEW Sys_ItemsData AS SELECT * FROM SysItemsData;
 CREATE VIEW sys_items_data AS SELECT *, ItemId AS item_id, IsValid AS enabled, ParentId AS parent_id FROM SysItemsData;

@@ -84,9 +84,9 @@ namespace FrameworkBase.Oracle.DmnService
                             sysUserEntity.Create();
                             SysUserLogOnEntity sysUserLogOnEntity = new SysUserLogOnEntity() { UserPassword = Constants.DefaultPassword };
                             sysUserLogOnEntity.UserId = sysUserEntity.Id;
-                            sysUserLogOnEntity.UserSecretkey = Md5Helper.Md5(GuidHelper.NewGuid(), 16).ToLower();
+                            sysUserLogOnEntity.Salt = Md5Helper.Md5(GuidHelper.NewGuid(), 16).ToLower();
                             sysUserLogOnEntity.UserPassword =
-                                Md5Helper.Md5((Md5Helper.Md5(sysUserLogOnEntity.UserPassword, 32).ToLower() + sysUserLogOnEntity.UserSecretkey).ToLower(), 32).ToLower();
+                                Md5Helper.Md5((Md5Helper.Md5(sysUserLogOnEntity.UserPassword, 32).ToLower() + sysUserLogOnEntity.Salt).ToLower(), 32).ToLower();
                             sysUserLogOnEntity.Create();
 
                             SysUserStaffEntity userStaff = new SysUserStaffEntity();

@@ -62,8 +62,11 @@ namespace FrameworkBase.Tests
             Assert.Throws<FailedException>(() => svc.SubmitForm(new SysStaffEntity { gh = "009" }, id, false));
             svc.SubmitForm(new SysStaffEntity { gh = "008", Xm = "J" }, id, false);
 
-            var login = ((string)Q($"select UserSecretkey||' '||UserPassword from SysUser u join SysUserLogOn l on l.UserId=u.Id join SysUserStaff s on s.UserId=u.Id join SysUserRole r on r.UserId=u.Id where Account='007' and StaffId='{id}' and RoleId='r'")).Split(' ');
-            Assert.Equal(Md5(Md5("123456") + login[0]), login[1]);
+            Assert.Equal("r", Q($"select RoleId from SysUser u join SysUserStaff s on s.UserId=u.Id join SysUserRole r on r.UserId=u.Id where Account='007' and StaffId='{id}'"));
+            Q("update SysUser set zt='1'");
+            var users = Composition.Get<ISysUserDmnService>();
+            Assert.Equal("007", users.CheckLogin("007", Md5("123456")).Account);
+            Assert.Throws<FailedException>(() => users.CheckLogin("007", Md5("12345")));
             Assert.Contains("Xm:B->J", Log.Single());
         }
 
@@ -103,14 +106,14 @@ namespace FrameworkBase.Tests
         [Fact]
         public void User_lists_and_paging()
         {
-            var svc = Svc<ISysUserDmnService>("insert into SysUser (Id,Account,OrganizeId,SfZj) values ('u1','ann','o',1),('u2','bob','o',0); insert into sys_org values ('o','Org'); insert into SysStaff (Id,Rycbcsbz,Zt) values ('s1','N','1'),('s2','Y','1'); insert into SysUserStaff (Id,UserId,StaffId) values ('a','u1','s1'),('b','u1','s2')");
+            var svc = Svc<ISysUserDmnService>("insert into SysUser (Id,Account,OrganizeId,SfZj) values ('u1','ann','o',1),('u2','bob','o',0); insert into sys_org values ('o','Org'); insert into SysStaff (Id,Xm,Rycbcsbz,Zt) values ('s1','Sue','N','1'),('s2','Tom','Y','1'); insert into SysUserStaff (Id,UserId,StaffId) values ('a','u1','s1'),('b','u1','s2')");
             var page = new Pagination { page = 2, rows = 1, sort = "Account desc" };
             var ann = svc.GetPagintionList(page).Single();
 
             Assert.Equal("ann Org True 2", $"{ann.Account} {ann.OrgFullName} {ann.IsSfZj} {page.records}");
             Assert.Equal("bob", svc.GetPagintionList(new Pagination { page = 1, rows = 9, sort = "Account" }, "bo").Single().Account);
             Assert.Equal("s1", svc.GetStaffListByUserId("u1").Single().Id);
-            Assert.Equal(3, svc.GetSatffVOList().Count);
+            Assert.Equal(new[] { null, "Sue", "Tom" }, svc.GetSatffVOList().Select(v => v.StaffName).Order());
             Assert.Throws<Exception>(() => svc.GetPagintionList(new Pagination()));
             Assert.Throws<ArgumentException>(() => svc.GetPagintionList(new Pagination { sort = "Account;" }));
             Assert.Equal(2, Log.Count);

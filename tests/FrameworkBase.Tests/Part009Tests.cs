@@ -50,14 +50,16 @@ namespace FrameworkBase.Tests
         public void Department()
         {
             var repo = Get<ISysDepartmentRepo>();
-            repo.SubmitForm(new SysDepartmentEntity { Code = "D1", F_Code = "D1", F_Name = "S", F_DeleteMark = false, F_EnabledMark = true }, null);
-            repo.SubmitForm(new SysDepartmentEntity { Code = "D2" }, null);
+            repo.SubmitForm(new SysDepartmentEntity { Code = "D1", Name = "S", F_DeleteMark = false, F_EnabledMark = true }, null);
+            repo.SubmitForm(new SysDepartmentEntity { Code = "D2", Name = "X" }, null);
             var id = repo.GetList().Single(d => d.Code == "D2").Id;
-            repo.SubmitForm(new SysDepartmentEntity { Code = "D3" }, id);
+            repo.SubmitForm(new SysDepartmentEntity { Code = "D3", Name = "Imaging" }, id);
 
             Assert.Throws<FailedException>(() => repo.SubmitForm(new SysDepartmentEntity { Code = "D1" }, id));
             Assert.Equal("D1", repo.GetValidList().Single().Code);
             Assert.Equal("S D1", repo.GetNameByCode("D1"));
+            Assert.Equal("Imaging D3", repo.GetNameByCode("D3"));
+            Assert.Null(repo.GetNameByCode("D2"));
         }
 
         [Fact]
