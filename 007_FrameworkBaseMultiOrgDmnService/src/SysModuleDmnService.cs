@@ -41,8 +41,7 @@ namespace FrameworkBase.MultiOrg.DmnService
                 moduleEntity.ModuleId = keyValue;
                 _sysModuleRepo.DetacheEntity(_sysModuleRepo.FindEntity(keyValue));
                 moduleEntity.Modify(keyValue);
-                // The key is left out of the written columns: EF refuses to mark a key as changed.
-                _sysModuleRepo.Update(moduleEntity, null, new[] { "ModuleId" });
+                _sysModuleRepo.Update(moduleEntity);
             }
             else
             {

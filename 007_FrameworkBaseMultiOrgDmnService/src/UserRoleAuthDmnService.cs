@@ -40,7 +40,7 @@ namespace FrameworkBase.MultiOrg.DmnService
                 {
                     _sysRoleRepo.DetacheEntity(_sysRoleRepo.FindEntity(keyValue));
                     roleEntity.Modify(keyValue);
-                    db.Update(roleEntity);
+                    _sysRoleRepo.Update(roleEntity);
                 }
                 else
                 {

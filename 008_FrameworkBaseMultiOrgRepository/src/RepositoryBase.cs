@@ -22,7 +22,7 @@ namespace FrameworkBase.MultiOrg.Repository
             var properties = entity.GetType().GetProperties();
             foreach (var p in properties)
             {
-                if (p.Name == "Id" || p.Name == "CreatorId" || p.Name == "CreateDate" || p.Name == "OrganizeId")
+                if (Context.Entry(entity).Property(p.Name).Metadata.IsKey() || p.Name == "CreatorId" || p.Name == "CreateDate" || p.Name == "OrganizeId")
                     continue;
                 if (p.Name != "ModifyDate" && p.Name != "ModifyUserId")
                 {

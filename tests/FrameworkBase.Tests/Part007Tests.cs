@@ -131,8 +131,9 @@ namespace FrameworkBase.Tests
 
             service.SubmitRole(new SysRoleEntity { OrganizeId = "o1", Name = "Nurse" }, new[] { "m1", "m2" }, null);
             var roleId = Rows("select Id from SysRole");
-            service.SubmitRole(new SysRoleEntity { OrganizeId = "o1", Name = "Head nurse" }, new[] { "m3" }, roleId);
-            Assert.Equal("Head nurse", Rows("select group_concat(Name) from SysRole"));
+            Composition.Execute(db, "update SysRole set CreatorId='me'");
+            service.SubmitRole(new SysRoleEntity { Name = "Head nurse" }, new[] { "m3" }, roleId);
+            Assert.Equal("Head nurse o1 me 1", Rows("select group_concat(Name||' '||OrganizeId||' '||CreatorId||' '||(CreateDate is not null)) from SysRole"));
             Assert.Equal("m3", Rows($"select group_concat(ItemId) from SysRoleAuthorize where RoleId='{roleId}' and zt='1'"));
 
             Composition.Execute(db, $"insert into SysUserRole (Id, UserId, RoleId) values ('ur1','u1','{roleId}')");

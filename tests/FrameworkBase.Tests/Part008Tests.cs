@@ -18,7 +18,7 @@ namespace FrameworkBase.Tests
         }
 
         [Fact]
-        public void Update_writes_listed_columns_never_creator_or_org_always_modifier()
+        public void Update_writes_listed_columns_never_key_creator_or_org_always_modifier()
         {
             var db = Db("insert into SysRole (Id, OrganizeId, Code, Name, Sort, CreatorId, CreateDate) values ('r1','o1','C1','N1',1,'u0','2020-01-01'), ('r2','o1','C2','N2',2,'u0','2020-01-01')");
             var repo = Composition.Get<ISysRoleRepo>();
@@ -30,6 +30,10 @@ namespace FrameworkBase.Tests
             string Row(string id) => (string)Composition.Execute(db, $"select Code||Name||Sort||OrganizeId||CreatorId||CreateDate||ModifyUserId from SysRole where Id='{id}'");
             Assert.Equal("C1Y1o1u02020-01-01u1", Row("r1"));
             Assert.Equal("C2Y9o1u02020-01-01u1", Row("r2"));
+
+            Composition.Execute(db, "insert into SysModule (ModuleId, OrganizeId, EnCode, zt) values ('m1','o1','A','1')");
+            Composition.Get<ISysModuleRepo>().Update(new SysModuleEntity { ModuleId = "m1", OrganizeId = "o9", EnCode = "B", zt = "0" });
+            Assert.Equal("m1o1B0", Composition.Execute(db, "select ModuleId||OrganizeId||EnCode||zt from SysModule"));
         }
 
         [Fact]
