@@ -12,6 +12,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace FrameworkBase.Oracle.Repository
 {
@@ -89,6 +90,12 @@ namespace FrameworkBase.Oracle.Repository
                 if (pagination.sidx != null && pagination.sidx.IndexOf("aliasname", StringComparison.Ordinal) < 0 && !string.IsNullOrEmpty(realSortString) && realSortString!="")
                 {
                     realSortString = realSortString.Insert(realSortString.IndexOf(" ", StringComparison.Ordinal), "." + pagination.sidx);
+                }
+                // The sort text is pasted into the SQL, so it may only be an order by list of column
+                // names, each with an optional asc or desc.
+                if (!string.IsNullOrEmpty(realSortString) && !Regex.IsMatch(realSortString, @"^\s*(order\s+by\s+)?[\w$#.]+(\s+(asc|desc))?(\s*,\s*[\w$#.]+(\s+(asc|desc))?)*\s*$", RegexOptions.IgnoreCase))
+                {
+                    throw new ArgumentException("分页条件sord格式不正确");
                 }
                 IList<T> records = null;
                 var max = (pagination.page - 1) * pagination.rows + 1;

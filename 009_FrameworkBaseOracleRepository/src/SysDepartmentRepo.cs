@@ -21,7 +21,7 @@ namespace FrameworkBase.Oracle.Repository
         {
             var strSql = new StringBuilder("SELECT ");
             strSql.Append("        a.* ");
-            strSql.Append("  FROM [T_SYS_DEPARTMENT] a ");
+            strSql.Append("  FROM T_SYS_DEPARTMENT a ");
             List<OracleParameter> parameter = null;
             // parameter stays null, so null rather than an empty array is passed.
             return this.FindList<SysDepartmentEntity>(strSql.ToString(), parameter?.ToArray());
@@ -32,7 +32,7 @@ namespace FrameworkBase.Oracle.Repository
             var strSql = new StringBuilder("SELECT ");
             strSql.Append("        a.* ");
             // Only rows with F_DELETEMARK 0 and F_ENABLEDMARK 1 are listed.
-            strSql.Append("  FROM [T_SYS_DEPARTMENT] a WHERE  a.F_DELETEMARK=0 AND a.F_ENABLEDMARK=1 ");
+            strSql.Append("  FROM T_SYS_DEPARTMENT a WHERE  a.F_DELETEMARK=0 AND a.F_ENABLEDMARK=1 ");
             List<OracleParameter> parameter = null;
             return this.FindList<SysDepartmentEntity>(strSql.ToString(), parameter?.ToArray());
         }

@@ -27,8 +27,8 @@ namespace FrameworkBase.Oracle.Repository
             // check and is trimmed to empty.
             if (!string.IsNullOrEmpty(keyword))
             {
-                sqlBuilder.Append(" AND  (F_Code  LIKE   '%' || @KeyWord || '%' OR F_QueryCode LIKE '%' ||  @KeyWord || '%' OR F_Name LIKE '%' || @KeyWord || '%')");
-                paras.Add(new OracleParameter("@Keyword", "%" + keyword.Trim() + "%"));
+                sqlBuilder.Append(" AND  (F_Code  LIKE   '%' || :KeyWord || '%' OR F_QueryCode LIKE '%' ||  :KeyWord || '%' OR F_Name LIKE '%' || :KeyWord || '%')");
+                paras.Add(new OracleParameter("Keyword", "%" + keyword.Trim() + "%"));
             }
             return this.FindList<SysDutyEntity>(sqlBuilder.ToString(), paras == null ? null : paras.ToArray());
         }
@@ -42,8 +42,8 @@ namespace FrameworkBase.Oracle.Repository
             paras = new List<OracleParameter>();
             if (!string.IsNullOrEmpty(keyword))
             {
-                sqlBuilder.Append(" AND  (F_Code  LIKE   '%' || @KeyWord || '%' OR F_QueryCode LIKE '%' ||  @KeyWord || '%' OR F_Name LIKE '%'  || @KeyWord || '%')");
-                paras.Add(new OracleParameter("@Keyword", "%" + keyword.Trim() + "%"));
+                sqlBuilder.Append(" AND  (F_Code  LIKE   '%' || :KeyWord || '%' OR F_QueryCode LIKE '%' ||  :KeyWord || '%' OR F_Name LIKE '%'  || :KeyWord || '%')");
+                paras.Add(new OracleParameter("Keyword", "%" + keyword.Trim() + "%"));
             }
             return this.FindList<SysDutyEntity>(sqlBuilder.ToString(), paras == null ? null : paras.ToArray());
         }

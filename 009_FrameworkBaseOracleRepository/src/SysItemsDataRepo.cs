@@ -24,17 +24,17 @@ namespace FrameworkBase.Oracle.Repository
         public IList<SysItemsDataEntity> GetList(string itemId, string keyword)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("SELECT * FROM Sys_ItemsData t where t.Itemid=@itemid ");
+            stringBuilder.Append("SELECT * FROM Sys_ItemsData t where t.Itemid=:itemid ");
             List<OracleParameter> list = null;
             list = new List<OracleParameter>
             {
-                new OracleParameter("@itemid", itemId)
+                new OracleParameter("itemid", itemId)
             };
             // A null or empty keyword adds no filter and lists the whole category.
             if (!string.IsNullOrEmpty(keyword))
             {
-                stringBuilder.Append(" AND (t.Code  like @keyword or t.Name like @keyword ) ");
-                list.Add(new OracleParameter("@keyword", $"{keyword}%"));
+                stringBuilder.Append(" AND (t.Code  like :keyword or t.Name like :keyword ) ");
+                list.Add(new OracleParameter("keyword", $"{keyword}%"));
             }
             return FindList<SysItemsDataEntity>(stringBuilder.ToString(), list?.ToArray());
         }

@@ -27,9 +27,9 @@ namespace FrameworkBase.Oracle.Repository
             var parameter = new List<OracleParameter>();
             if (!keyword.IsEmpty())
             {
-                sql.Append(" AND (Code LIKE @keyword OR Name LIKE @keyword)");
+                sql.Append(" AND (Code LIKE :keyword OR Name LIKE :keyword)");
                 // The keyword is wrapped in %, so "ab" matches any code or name containing "ab".
-                parameter.Add(new OracleParameter("@keyword", '%' + keyword + '%'));
+                parameter.Add(new OracleParameter("keyword", '%' + keyword + '%'));
             }
             return this.FindList<SysItemsTypeEntity>(sql.ToString(), parameter.ToArray());
         }
@@ -41,8 +41,8 @@ namespace FrameworkBase.Oracle.Repository
             var parameter = new List<OracleParameter>();
             if (!keyword.IsEmpty())
             {
-                sql.Append(" AND (Code LIKE @keyword OR Name LIKE @keyword)");
-                parameter.Add(new OracleParameter("@keyword", '%' + keyword + '%'));
+                sql.Append(" AND (Code LIKE :keyword OR Name LIKE :keyword)");
+                parameter.Add(new OracleParameter("keyword", '%' + keyword + '%'));
             }
             return this.FindList<SysItemsTypeEntity>(sql.ToString(), parameter.ToArray());
         }

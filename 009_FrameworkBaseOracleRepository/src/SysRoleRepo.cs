@@ -24,9 +24,9 @@ namespace FrameworkBase.Oracle.Repository
             if (!string.IsNullOrEmpty(keyword))
             {
                 // One parameter serves both LIKE tests.
-                strSql.Append(" AND (F_EnCode LIKE @keyword OR F_FullName LIKE @keyword) ");
+                strSql.Append(" AND (F_EnCode LIKE :keyword OR F_FullName LIKE :keyword) ");
                 // Wrapped in % for a substring match; % or _ inside keyword also act as wildcards.
-                parameter.Add(new OracleParameter("@keyword", "%" + keyword + "%"));
+                parameter.Add(new OracleParameter("keyword", "%" + keyword + "%"));
             }
             // Paging is applied by QueryWithPage to the built query.
             return this.QueryWithPage<SysRoleEntity>(strSql.ToString(), pagination, parameter.ToArray());
@@ -42,8 +42,8 @@ namespace FrameworkBase.Oracle.Repository
             List<OracleParameter> parameter = new List<OracleParameter>();
             if (!string.IsNullOrEmpty(keyword))
             {
-                strSql.Append(" AND (F_EnCode LIKE @keyword OR F_FullName LIKE @keyword) ");
-                parameter.Add(new OracleParameter("@keyword", "%" + keyword + "%"));
+                strSql.Append(" AND (F_EnCode LIKE :keyword OR F_FullName LIKE :keyword) ");
+                parameter.Add(new OracleParameter("keyword", "%" + keyword + "%"));
             }
             return base.FindList<SysRoleEntity>(strSql.ToString(), parameter.ToArray());
         }

@@ -128,6 +128,7 @@ namespace FrameworkBase.Tests
             Assert.Equal(new[] { "r1", "x" }, repo.GetValidList().Select(r => r.F_EnCode));
             Assert.ThrowsAny<Exception>(() => repo.GetPaginationList(null, "r"));
             Assert.Contains("%r%", Log.Single());
+            Assert.Throws<ArgumentException>(() => repo.GetPaginationList(new Pagination { page = 1, rows = 1, sord = "order by length(F_EnCode)" }, "r"));
         }
 
         [Fact]
