@@ -47,8 +47,8 @@ namespace FrameworkBase.Repository
                 // keyValue must name an existing module, because the loaded row is modified in
                 // place.
                 SysModuleEntity sysModuleEntity = base.FindEntity(keyValue);
-                sysModuleEntity.AddUser = entity.AddUser;
-                sysModuleEntity.AddDate = entity.AddDate;
+                sysModuleEntity.AddUser = entity.AddUser ?? sysModuleEntity.AddUser;
+                sysModuleEntity.AddDate = entity.AddDate ?? sysModuleEntity.AddDate;
                 sysModuleEntity.EnCode = entity.EnCode;
                 sysModuleEntity.FullName = entity.FullName;
                 sysModuleEntity.EnabledMark = entity.EnabledMark;

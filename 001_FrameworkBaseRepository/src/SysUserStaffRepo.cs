@@ -39,9 +39,9 @@ namespace FrameworkBase.Repository
                 //检查重复
                 foreach (var staffId in ids)
                 {
-                    // Any code already linked to this user aborts the whole submission before the
+                    // A code already linked to another user aborts the whole submission before the
                     // delete runs, so the existing links stay as they were.
-                    if (trans.FindEntity<SysUserStaffEntity>(p => p.UserId == userId && p.StaffId == staffId) != null)
+                    if (trans.FindEntity<SysUserStaffEntity>(p => p.UserId != userId && p.StaffId == staffId) != null)
                         throw new FailedException($"成员编码[{staffId}]重复");
                 }
 

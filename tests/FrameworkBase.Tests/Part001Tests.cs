@@ -116,6 +116,7 @@ namespace FrameworkBase.Tests
             modules.SubmitForm(new SysModuleEntity { FullName = "Menu", ParentId = "p" }, null);
             modules.SubmitForm(new SysModuleEntity { FullName = "Menu2" }, modules.GetList().Single().Id);
             Assert.Equal("Menu2p", modules.GetValidList().Select(p => p.FullName + p.ParentId).Single());
+            Assert.NotNull(modules.GetList().Single().AddDate);
             var page = new Pagination { rows = 2, page = 2, sidx = "Id" };
             Assert.Equal("3", roles.GetPaginationList(page, null).Single().Id);
             Assert.Equal(3, page.records);
@@ -129,9 +130,9 @@ namespace FrameworkBase.Tests
             Assert.Equal(new[] { "a", "b" }, userRoles.GetUserIdListByRoleId("r").OrderBy(p => p));
             Assert.Equal("r", userRoles.GetRoleIdListByUserId("a").Single());
 
-            userStaff.SubmitUserStaff("u", "s2,s3");
-            Assert.Throws<FailedException>(() => userStaff.SubmitUserStaff("u", "s4,s3"));
-            Assert.Equal(new[] { "s2", "s3" }, userStaff.GetStaffIdListByUserId("u").OrderBy(p => p));
+            userStaff.SubmitUserStaff("u", "s1,s3");
+            Assert.Throws<FailedException>(() => userStaff.SubmitUserStaff("u", "s4,s2"));
+            Assert.Equal(new[] { "s1", "s3" }, userStaff.GetStaffIdListByUserId("u").OrderBy(p => p));
         }
 
         [Fact]
