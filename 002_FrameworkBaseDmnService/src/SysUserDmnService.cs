@@ -44,7 +44,7 @@ namespace FrameworkBase.DmnService
                 #region 验证账户是否锁定
                 if (sysUserLogOnEntity.LockFlag == true)
                 {
-                    throw new FailedException($"您的帐户已经被禁用，原因为'账户异常'，请联系管理员解除限制或{LoginFailNumber}后再尝试登录");
+                    throw new FailedException($"您的帐户已经被禁用，原因为'账户异常'，请联系管理员解除限制或{LoginPeriod}后再尝试登录");
                 }
                 #endregion
                 #region 密码验证
@@ -75,7 +75,7 @@ namespace FrameworkBase.DmnService
                             sysUserLogOnEntity.LockFlag = true ;
                             sysUserLogOnEntity.Modify(null);
                             _sysUserLogOnRepo.Update(sysUserLogOnEntity);
-                            throw new FailedException($"您的帐户已经被禁用，原因为'账户异常'，请联系管理员解除限制或{LoginFailNumber}后再尝试登录");
+                            throw new FailedException($"您的帐户已经被禁用，原因为'账户异常'，请联系管理员解除限制或{LoginPeriod}后再尝试登录");
                         }
                     }
                     throw new FailedException("密码不正确，请重新输入");
@@ -105,12 +105,12 @@ namespace FrameworkBase.DmnService
         public IList<SysUserVO> GetPagintionList(Pagination pagination, string keyword = null)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.Append(@" SELECT * FROM Sys_User user ");
+            strSql.Append(@" SELECT * FROM Sys_User usr ");
             List<SqlParameter> lstParam = new List<SqlParameter>();
 
             if (!keyword.IsEmpty())
             {
-                 strSql.Append(@"  where (user.Account like @keyword or user.UserName like @keyword)");
+                 strSql.Append(@"  where (usr.Account like @keyword or usr.UserName like @keyword)");
                 lstParam.Add(new SqlParameter("@keyword", "%" + keyword.Trim() + "%"));
             }
 
