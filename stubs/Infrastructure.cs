@@ -212,6 +212,7 @@ namespace Newtouch.Infrastructure
             sql = Regex.Replace(sql, @"'\s*\+|\+\s*'", m => m.Value.Replace("+", "||"));
             sql = Regex.Replace(sql, @"\brownum\b", "row_number() over ()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bnvl\s*\(", "ifnull(", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\blistagg\s*\(([^()]*)\)\s*within\s+group\s*\(\s*(order\s+by[^()]*)\)", "group_concat($1 $2)", RegexOptions.IgnoreCase);
             var top = Regex.Match(sql, @"\bselect\s+top\s+(\d+)\s", RegexOptions.IgnoreCase);
             if (top.Success) sql = sql.Remove(top.Index + 6, top.Length - 6).Insert(top.Index + 6, " ") + " limit " + top.Groups[1].Value;
             return sql;

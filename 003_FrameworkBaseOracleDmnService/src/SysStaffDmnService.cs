@@ -188,10 +188,10 @@ namespace FrameworkBase.Oracle.DmnService
         public IList<SysStaffVO> GetPaginationStaffList(Pagination pagination, string keyword)
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(@"SELECT H.*,T1.NAME AS ZHWZMC,T2.NAME AS ZWMC,STAFF2.NAME AS SUPERVISOR_NAME,NVL(T4.ISAPPONLYLOGIN, 0) AS ISAPPONLYLOGIN FROM Sys_Staff H LEFT OUTER JOIN (SELECT STAFF_ID, GROUP_CONCAT(P.`NAME`) AS NAME
+            builder.Append(@"SELECT H.*,T1.NAME AS ZHWZMC,T2.NAME AS ZWMC,STAFF2.NAME AS SUPERVISOR_NAME,NVL(T4.ISAPPONLYLOGIN, 0) AS ISAPPONLYLOGIN FROM Sys_Staff H LEFT OUTER JOIN (SELECT STAFF_ID, LISTAGG(P.NAME, ',') WITHIN GROUP (ORDER BY P.NAME) AS NAME
                                             From Sys_Staff_Position SP INNER JOIN Sys_Position P ON SP.POSITION_ID=P.ID
                                             where STAFF_ID = STAFF_ID GROUP BY STAFF_ID ) T1 ON H.ID= T1.STAFF_ID 
-                                            LEFT OUTER JOIN (SELECT T11.STAFF_ID, GROUP_CONCAT(T12.NAME) AS NAME
+                                            LEFT OUTER JOIN (SELECT T11.STAFF_ID, LISTAGG(T12.NAME, ',') WITHIN GROUP (ORDER BY T12.NAME) AS NAME
                                             From Sys_Staff_Duty T11 INNER JOIN Sys_Duty T12 ON T11.DUTY_ID = T12.ID where T11.STAFF_ID = STAFF_ID GROUP BY T11.STAFF_ID ) T2 ON H.ID = T2.STAFF_ID
                                             LEFT OUTER JOIN SYS_STAFF STAFF2 ON H.SUPERVISOR_ID = STAFF2.ID
                                             LEFT OUTER JOIN (

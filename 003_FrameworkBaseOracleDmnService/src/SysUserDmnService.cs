@@ -57,6 +57,10 @@ namespace FrameworkBase.Oracle.DmnService
             if (userEntity != null)
             {
                 var logonEntity = _sysUserLogOnRepo.FindEntity(p => p.UserId == userEntity.Id);
+                if (logonEntity == null)
+                {
+                    throw new FailedException("账户或密码错误");
+                }
                 if (logonEntity?.DeleteMark == true)
                 {
                     throw new FailedException(
@@ -69,7 +73,7 @@ namespace FrameworkBase.Oracle.DmnService
                         logonEntity.PreviousVisit = Convert.ToDateTime(logonEntity.LastVisit);
                     }
                     logonEntity.LastVisit = DateTime.Now;
-                    logonEntity.ErrorTimes = Convert.ToInt32(logonEntity.ErrorTimes) + 1;
+                    logonEntity.ErrorTimes = 0;
                     _sysUserLogOnRepo.Update(logonEntity, ignoreNullValue: true);
                     return userEntity;
                 }
@@ -215,9 +219,9 @@ namespace FrameworkBase.Oracle.DmnService
 
         public IList<SysUserStaffVO> GetSatffVOList()
         {
-            var sql = @"SELECT b.*, staff.*, USER.*
-                	FROM sys_user USER
-                LEFT JOIN sys_userstaff b ON USER.ID = b.user_id
+            var sql = @"SELECT b.*, staff.*, USR.*
+                	FROM sys_user USR
+                LEFT JOIN sys_userstaff b ON USR.ID = b.user_id
                 LEFT JOIN sys_staff staff ON b.staff_id = staff.ID";
             return FindList<SysUserStaffVO>(sql);
         }

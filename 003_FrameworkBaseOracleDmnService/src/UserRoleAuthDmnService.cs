@@ -61,16 +61,16 @@ namespace FrameworkBase.Oracle.DmnService
              using (var db = new FrameworkBase.Infrastructure.EFDbTransaction(_databaseFactory).Begin())
              {
                  var query = db.IQueryable<Domain.Entity.SysUserRoleEntity>();
-                 // All of the user's link rows are loaded here, with no filter on DELETEMARK.
+                 // All of the user's link rows are loaded here; only those not deleted keep a role.
                  var existRoleList = query.Where(p => p.UserId == userId).ToList();
                  for (int i = 0; i < userRoleList.Count; i++)
                  {
                      // Removing each matched entry leaves existRoleList holding only links that
                      // were not submitted. For example, existing {A,C} and submitted {A,B} keep A,
                      // insert B and delete C.
-                     if (existRoleList.Any(p => p.RoleId == userRoleList[i].RoleId))
+                     if (existRoleList.Any(p => p.RoleId == userRoleList[i].RoleId && !p.IsDeleted))
                      {
-                         existRoleList.Remove(existRoleList.Where(p => p.RoleId == userRoleList[i].RoleId).First());
+                         existRoleList.Remove(existRoleList.Where(p => p.RoleId == userRoleList[i].RoleId && !p.IsDeleted).First());
                      }
                      else
                      {

@@ -125,8 +125,9 @@ namespace FrameworkBase.Tests
             var svc = Svc<IUserRoleAuthDmnService>("insert into SysRole (Id,DeleteMark) values ('A',0),('B',0),('C',1),('D',0); insert into SysUserRole (Id,UserId,RoleId,IsDeleted,BasicData) values ('la','u','A',0,0),('lc','u','C',0,0),('ld','u','D',1,0)");
 
             Assert.Equal("A", svc.GetUserRoleList("u").Single().Id);
-            svc.UpdateUserRole("u", new[] { "A", "B", "", "B" });
-            Assert.Equal("la,B", Q("select group_concat(case when Id='la' then Id else RoleId end) from (select * from SysUserRole where UserId='u' order by RoleId)"));
+            svc.UpdateUserRole("u", new[] { "A", "B", "", "B", "D" });
+            Assert.Equal(new[] { "A", "B", "D" }, svc.GetUserRoleList("u").Select(r => r.Id).Order());
+            Assert.Equal("la,B,D", Q("select group_concat(case when Id='la' then Id else RoleId end) from (select * from SysUserRole where UserId='u' order by RoleId)"));
         }
     }
 }
