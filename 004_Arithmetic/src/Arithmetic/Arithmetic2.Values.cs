@@ -337,7 +337,7 @@ namespace Arithmetic
 
             public override IntValue ToBoolean()
             {
-                return new IntValue(IsZero() ? 1 : 0);
+                return new IntValue(IsZero() ? 0 : 1);
             }
 
             internal override bool HasValue()
