@@ -9,8 +9,8 @@ using Newtouch.Tools;
 using System;
 using System.IO;
 
-// Makes a SQL Server stand-in database from 001's schema, composes the SQL Server parts and runs a
-// few jobs on rows it creates.
+// Makes a SQL Server stand-in database from FrameworkBase.Repository's schema, composes the SQL
+// Server parts and runs a few jobs on rows it creates.
 var file = Path.Combine(Path.GetTempPath(), "security-example.db");
 File.Delete(file);
 var connectionString = "Data Source=" + file;

@@ -201,7 +201,7 @@ namespace Newtouch.Infrastructure
     }
 
     /// <summary>
-    /// SQLite stands in for SQL Server and Oracle: only the host-only forms that the given SQL uses
+    /// SQLite stands in for SQL Server and Oracle: only the host-only forms that the parts' SQL uses
     /// are rewritten.
     /// </summary>
     internal static class SqlDialect

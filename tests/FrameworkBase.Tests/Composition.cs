@@ -31,7 +31,7 @@ namespace FrameworkBase.Tests
 
         /// <summary>
         /// Fresh database from the schema, parts composed over one database factory (the MultiOrg
-        /// one for 008's schema) and the given instances (e.g. a logger).
+        /// one for the MultiOrg schema) and the given instances (e.g. a logger).
         /// </summary>
         public static string Compose(string schema, params Type[] parts)
         {
@@ -41,7 +41,7 @@ namespace FrameworkBase.Tests
         public static string ComposeWith(string schema, Type[] parts, params object[] instances)
         {
             var connectionString = NewDatabase(schema);
-            IDatabaseFactory factory = schema.StartsWith("008")
+            IDatabaseFactory factory = schema.StartsWith("FrameworkBase.MultiOrg")
                 ? new MultiOrg.Infrastructure.DefaultDatabaseFactory(connectionString)
                 : new DefaultDatabaseFactory(connectionString);
             DependencyDefaultInstanceResolver.Compose(Array.ConvertAll(parts, t => t.Assembly), instances.Append(factory).ToArray());

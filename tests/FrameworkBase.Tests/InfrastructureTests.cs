@@ -7,7 +7,7 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part005Tests
+    public class InfrastructureTests
     {
         private class JobApi : SiteAPIRequestHelperBase<JobApi>
         {

@@ -9,9 +9,9 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part006Tests
+    public class ApplicationTests
     {
-        private const string Schema = "001_FrameworkBaseRepository/Schema.sql";
+        private const string Schema = "FrameworkBase.Repository/Schema.sql";
 
         private static IRoleAuthorizeApp Compose()
         {

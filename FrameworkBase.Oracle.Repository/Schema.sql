@@ -1,4 +1,4 @@
--- FrameworkBase SQL Server database (parts 001, 002): entity tables, and views under the names the given SQL reads.
+-- FrameworkBase Oracle database (repositories and domain services): entity tables, tables the entities do not hold, and views under the names their SQL reads.
 CREATE TABLE SysConfig (Id TEXT PRIMARY KEY, Code TEXT, ConfigName TEXT, Value TEXT, Remark TEXT, Description TEXT, zt TEXT);
 CREATE TABLE SysDepartment (Id TEXT PRIMARY KEY, Code TEXT, Name TEXT, ParentId TEXT, SortCode INTEGER, CompanyId TEXT, Status INTEGER, F_EnCode TEXT, F_Code TEXT, F_Name TEXT, F_Nature TEXT, F_Manager TEXT, F_Status INTEGER, F_DeleteMark INTEGER, F_EnabledMark INTEGER);
 CREATE TABLE SysDuty (Id TEXT PRIMARY KEY, Code TEXT, Name TEXT, QueryCode TEXT, Status INTEGER, EnabledMark INTEGER, Remark TEXT, CreatorId TEXT, CreateDate TEXT, ModifyId TEXT, ModifyDate TEXT, DeleteId TEXT, DeleteDate TEXT, IsDeleted INTEGER);
@@ -14,12 +14,21 @@ CREATE TABLE SysUser (Id TEXT PRIMARY KEY, Account TEXT, UserName TEXT, zt TEXT,
 CREATE TABLE SysUserLogOn (Id TEXT PRIMARY KEY, UserId TEXT, UserPassword TEXT, UserSecretkey TEXT, Salt TEXT, F_UserPassword TEXT, F_UserSecretkey TEXT, LockFlag INTEGER, Locked INTEGER, DeleteMark INTEGER, ErrorTimes INTEGER, LastVisit TEXT, PreviousVisit TEXT, F_LogOnCount INTEGER, F_LastVisitTime TEXT, F_PreviousVisitTime TEXT, ChangePasswordDate TEXT, IsOnlyLogin INTEGER);
 CREATE TABLE SysUserRole (Id TEXT PRIMARY KEY, UserId TEXT, RoleId TEXT, SortCode TEXT, CreateUserId TEXT, IsDeleted INTEGER, BasicData INTEGER);
 CREATE TABLE SysUserStaff (Id TEXT PRIMARY KEY, UserId TEXT, StaffId TEXT, IsOnlyLogin INTEGER);
-CREATE VIEW RS_SysDepartment AS SELECT * FROM SysDepartment;
-CREATE VIEW F_SysDepartment AS SELECT * FROM SysDepartment;
+CREATE TABLE t_area_base (carea_code TEXT PRIMARY KEY, carea_name TEXT, cdesc TEXT, zt TEXT, iarea_type INTEGER);
+CREATE TABLE sys_org (orgid TEXT PRIMARY KEY, orgfullname TEXT);
+CREATE TABLE Sys_Position (ID TEXT PRIMARY KEY, NAME TEXT);
+CREATE TABLE Sys_Staff_Position (STAFF_ID TEXT, POSITION_ID TEXT);
+CREATE VIEW t_sys_config AS SELECT Code AS cid, Value AS carea_name, Description AS cdesc, zt FROM SysConfig;
+CREATE VIEW T_SYS_DEPARTMENT AS SELECT Id, Code, Name, ParentId, SortCode, CompanyId, Status, F_EnCode, Code AS F_Code, Name AS F_Name, F_Nature, F_Manager, F_Status, F_DeleteMark, F_EnabledMark FROM SysDepartment;
+CREATE VIEW Sys_Duty AS SELECT * FROM SysDuty;
 CREATE VIEW Sys_ItemsData AS SELECT * FROM SysItemsData;
-CREATE VIEW Sys_Module AS SELECT * FROM SysModule;
-CREATE VIEW Sys_Role AS SELECT * FROM SysRole;
-CREATE VIEW Sys_Staff AS SELECT *, Xm AS Name FROM SysStaff;
-CREATE VIEW Sys_StaffDuty AS SELECT * FROM SysStaffDuty;
-CREATE VIEW Sys_User AS SELECT * FROM SysUser;
-CREATE VIEW Sys_UserStaff AS SELECT * FROM SysUserStaff;
+CREATE VIEW sys_items_data AS SELECT *, ItemId AS item_id, IsValid AS enabled, ParentId AS parent_id FROM SysItemsData;
+CREATE VIEW sys_items AS SELECT *, Id AS item_id, IsEnabled AS enabled, Code AS Item_code FROM SysItemsType;
+CREATE VIEW SYS_ROLE AS SELECT *, Id AS ROLEID FROM SysRole;
+CREATE VIEW SYS_USERROLE AS SELECT *, IsDeleted AS DELETEMARK FROM SysUserRole;
+CREATE VIEW sys_staff AS SELECT *, Xm AS Name, SupervisorId AS Supervisor_Id FROM SysStaff;
+CREATE VIEW Sys_Staff_Duty AS SELECT *, StaffId AS Staff_Id, DutyId AS Duty_Id FROM SysStaffDuty;
+CREATE VIEW sys_user AS SELECT * FROM SysUser;
+CREATE VIEW SYS_USERLOGON AS SELECT * FROM SysUserLogOn;
+CREATE VIEW sys_userstaff AS SELECT *, StaffId AS staff_id, UserId AS user_id FROM SysUserStaff;
+CREATE VIEW sys_user_staff AS SELECT *, StaffId AS staff_id, UserId AS user_id FROM SysUserStaff;

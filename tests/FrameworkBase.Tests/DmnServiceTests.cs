@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part002Tests
+    public class DmnServiceTests
     {
         private class Logger : ILogger
         {
@@ -24,7 +24,7 @@ namespace FrameworkBase.Tests
 
         private static string Compose(string rows, params object[] instances)
         {
-            var db = Composition.NewDatabase("001_FrameworkBaseRepository/Schema.sql");
+            var db = Composition.NewDatabase("FrameworkBase.Repository/Schema.sql");
             Composition.Execute(db, rows);
             DependencyDefaultInstanceResolver.Compose(new[] { typeof(SysUserDmnService).Assembly, typeof(SysUserRepo).Assembly }, instances.Append(new DefaultDatabaseFactory(db)).ToArray());
             return db;

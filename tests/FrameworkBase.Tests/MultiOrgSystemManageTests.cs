@@ -7,11 +7,11 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part007SystemManageTests
+    public class MultiOrgSystemManageTests
     {
         private static string Compose(string sql)
         {
-            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysOrganizeDmnService));
+            var db = Composition.Compose("FrameworkBase.MultiOrg.Repository/Schema.sql", typeof(SysOrganizeDmnService));
             Composition.Execute(db, sql);
             return db;
         }

@@ -1,5 +1,5 @@
 -- MultiOrg database (SQL Server), run through SQLite: one table per mapped entity, and a view
--- where the given SQL names the same rows under another name.
+-- where the repositories' and services' SQL names the same rows under another name.
 CREATE TABLE SysDepartmentV (BMDM TEXT, BMMC TEXT, ZT TEXT, ZXSJ TEXT, SortCode TEXT, orgId TEXT, QDDM TEXT, QDMC TEXT, OrgName TEXT);
 CREATE VIEW sysDepartment AS SELECT * FROM SysDepartmentV;
 CREATE TABLE SysDiagnosisV (zddm TEXT, zdmc TEXT, pym TEXT, ICD10 TEXT, synxzd TEXT, ybnhlx TEXT, orgId TEXT);

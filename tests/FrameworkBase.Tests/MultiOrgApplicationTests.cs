@@ -9,15 +9,15 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part004Tests
+    public class MultiOrgApplicationTests
     {
         /// <summary>
-        /// Role r1 is saved through 007's SubmitRole with grants on m1..m5; m4 is disabled, and so
-        /// is the grant on m5.
+        /// Role r1 is saved through the MultiOrg UserRoleAuthDmnService's SubmitRole with grants on
+        /// m1..m5; m4 is disabled, and so is the grant on m5.
         /// </summary>
         private static IRoleAuthorizeApp Compose(string orgId)
         {
-            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysModuleRepo), typeof(RoleAuthorizeApp), typeof(UserRoleAuthDmnService));
+            var db = Composition.Compose("FrameworkBase.MultiOrg.Repository/Schema.sql", typeof(SysModuleRepo), typeof(RoleAuthorizeApp), typeof(UserRoleAuthDmnService));
             Composition.Execute(db, "insert into SysModule (ModuleId, OrganizeId, EnCode, zt) values ('m1',null,'Edit?type=1','1'), ('m2','o1','Audit','1'), ('m3','o2','Print','1'), ('m4',null,'Delete','0'), ('m5',null,'Export','1')");
             Composition.Get<IUserRoleAuthDmnService>().SubmitRole(new SysRoleEntity { Id = "r1", OrganizeId = "o1" }, new[] { "m1", "m2", "m3", "m4", "m5" }, null);
             Composition.Execute(db, "update SysRoleAuthorize set zt = '0' where ItemId = 'm5'");

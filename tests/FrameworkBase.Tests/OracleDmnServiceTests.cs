@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part003Tests : OracleTests
+    public class OracleDmnServiceTests : OracleTests
     {
         private static string Md5(string s) => Newtouch.Tools.Md5.md5(s, 32);
 

@@ -13,11 +13,11 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part007Tests
+    public class MultiOrgDmnServiceTests
     {
         private static string Db(string rows)
         {
-            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysUserDmnService), typeof(SysRoleRepo));
+            var db = Composition.Compose("FrameworkBase.MultiOrg.Repository/Schema.sql", typeof(SysUserDmnService), typeof(SysRoleRepo));
             Composition.Execute(db, rows);
             return db;
         }

@@ -8,11 +8,11 @@ using Xunit;
 
 namespace FrameworkBase.Tests
 {
-    public class Part008Tests
+    public class MultiOrgRepositoryTests
     {
         private static string Db(string rows)
         {
-            var db = Composition.Compose("008_FrameworkBaseMultiOrgRepository/Schema.sql", typeof(SysRoleRepo));
+            var db = Composition.Compose("FrameworkBase.MultiOrg.Repository/Schema.sql", typeof(SysRoleRepo));
             Composition.Execute(db, rows);
             return db;
         }

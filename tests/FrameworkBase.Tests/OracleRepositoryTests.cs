@@ -21,7 +21,7 @@ namespace FrameworkBase.Tests
         protected T Get<T>(string sql = "select 1", params Type[] parts) where T : class
         {
             Log = new();
-            _db = Composition.ComposeWith("009_FrameworkBaseOracleRepository/Schema.sql", parts.Append(typeof(SysConfigRepo)).ToArray(), this);
+            _db = Composition.ComposeWith("FrameworkBase.Oracle.Repository/Schema.sql", parts.Append(typeof(SysConfigRepo)).ToArray(), this);
             Q(sql);
             return Composition.Get<T>();
         }
@@ -29,7 +29,7 @@ namespace FrameworkBase.Tests
         protected static object Q(string sql) => Composition.Execute(_db, sql);
     }
 
-    public class Part009Tests : OracleTests
+    public class OracleRepositoryTests : OracleTests
     {
         [Fact]
         public void Config()
