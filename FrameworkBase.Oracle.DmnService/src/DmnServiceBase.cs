@@ -70,14 +70,13 @@ namespace FrameworkBase.Oracle.DmnService
                 {
                     sort = sort + " " + pagination.sidx;
                 }
-                IList<T> temp = null;
                 // Row bounds are 1-based and inclusive: page 3 with 20 rows gives start 41 and end
                 // 60, passed to the template as arguments 3 and 2.
-                int page = (pagination.page - 1) * pagination.rows + 1;
-                int size = pagination.page * pagination.rows;
-                string agedSql = string.Format(SQLPagingBegin, sql, UnixToLower(sort), size, page);
+                int start = (pagination.page - 1) * pagination.rows + 1;
+                int end = pagination.page * pagination.rows;
+                string pagedSql = string.Format(SQLPagingBegin, sql, FormatSort(sort), end, start);
 
-                temp = this.Database.SqlQuery<T>(agedSql, parameters).ToList();
+                IList<T> records = this.Database.SqlQuery<T>(pagedSql, parameters).ToList();
                 string cSql = null;
                 if (!string.IsNullOrWhiteSpace(countSql))
                 {
@@ -95,8 +94,7 @@ namespace FrameworkBase.Oracle.DmnService
                     DbParameter[] dbParameters = new DbParameter[parameters.Count()];
                     for (int i = 0; i < parameters.Count(); i++)
                     {
-                        DbParameter temPar = (DbParameter)((ICloneable)parameters[i]).Clone();
-                        dbParameters[i] = temPar;
+                        dbParameters[i] = (DbParameter)((ICloneable)parameters[i]).Clone();
                     }
                     // FirstOrDefault leaves records at 0 when the count query returns no row.
                     pagination.records = this.Database.SqlQuery<int>(cSql, dbParameters).FirstOrDefault();
@@ -106,7 +104,7 @@ namespace FrameworkBase.Oracle.DmnService
                     pagination.records = this.Database.SqlQuery<int>(cSql, new object[] { }).FirstOrDefault();
                 }
 
-                return temp;
+                return records;
             }
             catch (Exception ex)
             {
@@ -122,15 +120,15 @@ namespace FrameworkBase.Oracle.DmnService
         /// Formats parameters as @{"name":"value",...} for logging and writes null for a null
         /// value; returns null for a null or empty array.
         /// </summary>
-        private string GetParamString(DbParameter[] a)
+        private string GetParamString(DbParameter[] parameters)
         {
-            if (a == null || a.Length == 0)
+            if (parameters == null || parameters.Length == 0)
             {
                 return null;
             }
             StringBuilder sb = new StringBuilder();
             sb.Append("@{");
-            foreach (DbParameter item in a)
+            foreach (DbParameter item in parameters)
             {
                 sb.Append("\"");
                 sb.Append(item.ParameterName);
@@ -148,23 +146,23 @@ namespace FrameworkBase.Oracle.DmnService
         }
 
         /// <summary>
-        /// Changes no case: it splits the sort on commas and each entry on spaces, checks the first
+        /// Splits the sort on commas and each entry on spaces, checks the first
         /// two tokens, and rebuilds "column direction" entries, so "name desc,id" becomes "name
         /// desc,id " with a trailing space.
         /// </summary>
-        private string UnixToLower(string a)
+        private string FormatSort(string sort)
         {
-            if (string.IsNullOrWhiteSpace(a))
+            if (string.IsNullOrWhiteSpace(sort))
             {
                 return "";
             }
 
-            string r = string.Empty;
-            foreach (var item in a.Split(','))
+            string result = string.Empty;
+            foreach (var item in sort.Split(','))
             {
-                var index = item.Split(' ');
-                string column = index[0];
-                string direction = index.Length > 1 ? index[1] : "";
+                var tokens = item.Split(' ');
+                string column = tokens[0];
+                string direction = tokens.Length > 1 ? tokens[1] : "";
                 // Tokens after the second are dropped. A token containing anything other than
                 // letters, digits, _, $, # or . throws, while an empty token, as from a double
                 // space, passes.
@@ -172,14 +170,14 @@ namespace FrameworkBase.Oracle.DmnService
                 {
                     throw new ArgumentException("Asn_Pagination 里面字段sort格式不正确");
                 }
-                r += string.Format("{0} {1},", column, direction);
+                result += string.Format("{0} {1},", column, direction);
             }
 
-            if (r.Length > 0)
+            if (result.Length > 0)
             {
-                r = r.Substring(0, r.Length - 1);
+                result = result.Substring(0, result.Length - 1);
             }
-            return r;
+            return result;
         }
 
         private static bool IsSortToken(string token)

@@ -97,11 +97,10 @@ namespace FrameworkBase.Oracle.Repository
                 {
                     throw new ArgumentException("分页条件sord格式不正确");
                 }
-                IList<T> records = null;
-                var max = (pagination.page - 1) * pagination.rows + 1;
-                var min = pagination.page * pagination.rows;
-                var recordsSql = $"select * from (select t.*,rownum as pageRowNumber from({sql})t {realSortString})  where pageRowNumber<={min} and pageRowNumber>={max}";
-                records = DatabaseFactory.Get().Database.SqlQuery<T>(recordsSql, parameters).ToList();
+                var start = (pagination.page - 1) * pagination.rows + 1;
+                var end = pagination.page * pagination.rows;
+                var recordsSql = $"select * from (select t.*,rownum as pageRowNumber from({sql})t {realSortString})  where pageRowNumber<={end} and pageRowNumber>={start}";
+                IList<T> records = DatabaseFactory.Get().Database.SqlQuery<T>(recordsSql, parameters).ToList();
                
                 string countStr = null;
                 if (!string.IsNullOrEmpty(countSql))
@@ -117,8 +116,7 @@ namespace FrameworkBase.Oracle.Repository
                     var arr = new DbParameter[parameters.Count()];
                     for (int i = 0; i < parameters.Count(); i++)
                     {
-                        var oracleParameter = (OracleParameter)((OracleParameter)parameters[i]).Clone();
-                        arr[i] = oracleParameter;
+                        arr[i] = (OracleParameter)((OracleParameter)parameters[i]).Clone();
                     }
                     pagination.records = this.DatabaseFactory.Get().Database.SqlQuery<int>(countStr, arr).FirstOrDefault();
                 }

@@ -64,16 +64,16 @@ namespace FrameworkBase.Repository
                     throw new FailedException("字典编号重复");
                 }
 
-                var entity2 = base.FindEntity(keyValue);
+                var model = base.FindEntity(keyValue);
                 // Only these fields are copied; ItemId is not, so an edit never moves the entry to
                 // another dictionary.
-                entity2.SimpleSpelling = entity.SimpleSpelling;
-                entity2.IsDefault = entity.IsDefault;
-                entity2.Remark = entity.Remark;
-                entity2.Code = entity.Code;
-                entity2.FullName = entity.FullName;
-                entity2.Modify(keyValue);
-                this.Update(entity2);
+                model.SimpleSpelling = entity.SimpleSpelling;
+                model.IsDefault = entity.IsDefault;
+                model.Remark = entity.Remark;
+                model.Code = entity.Code;
+                model.FullName = entity.FullName;
+                model.Modify(keyValue);
+                this.Update(model);
                 return;
             }
             if (IQueryable().Any((SysItemsDataEntity t) => t.ItemId == entity.ItemId && t.Code == entity.Code))

@@ -76,25 +76,25 @@ namespace FrameworkBase.MultiOrg.Infrastructure
             return new { appId = SiteAppId };
         }
 
-        private static string BuildRequestUrl(string o)
+        private static string BuildRequestUrl(string url)
         {
-            return SiteApiHost.TrimEnd('/') + "/" + o.TrimStart('/');
+            return SiteApiHost.TrimEnd('/') + "/" + url.TrimStart('/');
         }
 
-        private static string SerializeRequest(object o = null)
+        private static string SerializeRequest(object req = null)
         {
-            return JsonConvert.SerializeObject(o ?? new object());
+            return JsonConvert.SerializeObject(req ?? new object());
         }
 
-        private static object DeserializeResponse(string o)
+        private static object DeserializeResponse(string json)
         {
-            return JObject.Parse(o);
+            return JObject.Parse(json);
         }
 
-        private static string BuildRequestBody(object o, bool ad)
+        private static string BuildRequestBody(object req, bool autoAppendToken)
         {
-            if (!ad) return SerializeRequest(o);
-            var body = JObject.Parse(SerializeRequest(o));
+            if (!autoAppendToken) return SerializeRequest(req);
+            var body = JObject.Parse(SerializeRequest(req));
             body["token"] = GetToken();
             return SerializeRequest(body);
         }

@@ -89,12 +89,12 @@ namespace FrameworkBase.MultiOrg.Application.Implementation
         /// <summary>
         /// 获取角色权限
         /// </summary>
-        private List<AuthorizeActionModel> QueryRoleAuthorizeActionModelByRole(IList<string> roles, string orgs)
+        private List<AuthorizeActionModel> QueryRoleAuthorizeActionModelByRole(IList<string> roles, string orgId)
         {
             List<AuthorizeActionModel> list = new List<AuthorizeActionModel>();
             // Takes active modules (zt "1") that are either shared (null OrganizeId) or belong
             // to this organisation. Modules of other organisations never count.
-            var modules = _ModulesRepo.IQueryable(t => t.zt == "1" && (t.OrganizeId == null || t.OrganizeId == orgs)).ToList();
+            var modules = _ModulesRepo.IQueryable(t => t.zt == "1" && (t.OrganizeId == null || t.OrganizeId == orgId)).ToList();
             var moduleIds = modules.Select(p => p.ModuleId).ToList();
             // Keeps only active grants of the given roles on those modules. Grants on any other
             // item are dropped here.
