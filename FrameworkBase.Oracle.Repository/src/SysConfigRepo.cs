@@ -77,7 +77,7 @@ namespace FrameworkBase.Oracle.Repository
                 bool result;
                 // Anything unparsed, including a missing setting, gives defaultValue.
                 if (strValue != null)
-                    return bool.TryParse(strValue, out result) ? result : (bool?)defaultValue;
+                    return bool.TryParse(strValue, out result) ? result : defaultValue;
                 return defaultValue;
             }
         }

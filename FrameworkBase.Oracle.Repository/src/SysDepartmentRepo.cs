@@ -49,7 +49,7 @@ namespace FrameworkBase.Oracle.Repository
                     throw new FailedException("编号已存在");
                 }
 
-                var existEntity = this.FindEntity((object)keyValue);
+                var existEntity = this.FindEntity(keyValue);
 
                 // Only the fields assigned here are copied onto the loaded row. Any other column
                 // keeps the value already loaded.

@@ -61,7 +61,7 @@ namespace FrameworkBase.Oracle.Repository
                 model.Description = entity.Description;
                 model.SimpleSpelling = entity.SimpleSpelling;
                 model.SortCode = entity.SortCode;
-                ((IEntity<SysItemsDataEntity>)model).Modify(keyValue);
+                model.Modify(keyValue);
                 Update(model);
             }
             else
@@ -70,7 +70,7 @@ namespace FrameworkBase.Oracle.Repository
                 {
                     throw new FailedException("该编码已存在，请重新输入");
                 }
-                ((IEntity<SysItemsDataEntity>)entity).Create();
+                entity.Create();
                 Insert(entity);
             }
         }

@@ -81,7 +81,7 @@ namespace FrameworkBase.Repository
                 theModel.F_Manager = entity.F_Manager;
                 theModel.F_Status = entity.F_Status;
               
-                ((IEntity<SysDepartmentEntity>)theModel).Modify(keyValue);
+                theModel.Modify(keyValue);
                 this.Update(theModel);
 
             }
@@ -94,7 +94,7 @@ namespace FrameworkBase.Repository
                     throw new FailedException("该部门编码已存在，创建失败！");
                 }
               
-                ((IEntity<SysDepartmentEntity>)entity).Create();
+                entity.Create();
                 base.Insert(entity);
             }
         }

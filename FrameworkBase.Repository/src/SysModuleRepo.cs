@@ -56,14 +56,14 @@ namespace FrameworkBase.Repository
                 sysModuleEntity.F_Description = entity.F_Description;
                 sysModuleEntity.SortCode = entity.SortCode;
                 sysModuleEntity.Icon = entity.Icon;
-                ((IEntity<SysModuleEntity>)sysModuleEntity).Modify(keyValue);
+                sysModuleEntity.Modify(keyValue);
                 // Only the fields copied above change, along with whatever Modify sets. Every
                 // other column keeps its stored value.
                 Update(sysModuleEntity, null, null, true);
             }
             else
             {
-                ((IEntity<SysModuleEntity>)entity).Create(true, null, default(bool?));
+                entity.Create(true, null, default(bool?));
                 base.Insert(entity);
             }
         }

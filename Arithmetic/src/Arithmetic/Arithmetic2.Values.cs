@@ -351,22 +351,22 @@ namespace Arithmetic
             /// </summary>
             public override IntValue ToSByte()
             {
-                return new IntValue((int)(sbyte)Value, ValueKind2.Int8);
+                return new IntValue((sbyte)Value, ValueKind2.Int8);
             }
 
             public override IntValue ToByte()
             {
-                return new IntValue((uint)(byte)Value, ValueKind2.UInt8);
+                return new IntValue((byte)Value, ValueKind2.UInt8);
             }
 
             public override IntValue ToInt16()
             {
-                return new IntValue((int)(short)Value, ValueKind2.Int16);
+                return new IntValue((short)Value, ValueKind2.Int16);
             }
 
             public override IntValue ToUInt16()
             {
-                return new IntValue((uint)(ushort)Value, ValueKind2.UInt16);
+                return new IntValue((ushort)Value, ValueKind2.UInt16);
             }
 
             public override IntValue ToInt32()
@@ -433,58 +433,49 @@ namespace Arithmetic
             {
                 // Checked conversion: the fraction is truncated toward zero, so 127.9 gives 127. A
                 // value of 128.0, -129.0 or NaN throws OverflowException.
-                sbyte b = checked((sbyte)Value);
-                return new IntValue(b, ValueKind2.Int8);
+                return new IntValue(checked((sbyte)Value), ValueKind2.Int8);
             }
 
             public override IntValue ToWrappedSByte()
             {
-                sbyte b = checked((sbyte)Value);
-                return new IntValue(b, ValueKind2.Int8);
+                return new IntValue(checked((sbyte)Value), ValueKind2.Int8);
             }
 
             public override IntValue ToCheckedInt16()
             {
-                short num = checked((short)Value);
-                return new IntValue(num, ValueKind2.Int16);
+                return new IntValue(checked((short)Value), ValueKind2.Int16);
             }
 
             public override IntValue ToWrappedInt16()
             {
-                short num = checked((short)Value);
-                return new IntValue(num, ValueKind2.Int16);
+                return new IntValue(checked((short)Value), ValueKind2.Int16);
             }
 
             public override IntValue ToCheckedInt32()
             {
-                int num = checked((int)Value);
-                return new IntValue(num, ValueKind2.Int32);
+                return new IntValue(checked((int)Value), ValueKind2.Int32);
             }
 
             public override IntValue ToWrappedInt32()
             {
-                int num = checked((int)Value);
-                return new IntValue(num, ValueKind2.Int32);
+                return new IntValue(checked((int)Value), ValueKind2.Int32);
             }
 
             public override LongValue ToCheckedInt64()
             {
-                long num = checked((long)Value);
-                return new LongValue(num, ValueKind2.Int64);
+                return new LongValue(checked((long)Value), ValueKind2.Int64);
             }
 
             public override LongValue ToWrappedInt64()
             {
-                long num = checked((long)Value);
-                return new LongValue(num, ValueKind2.Int64);
+                return new LongValue(checked((long)Value), ValueKind2.Int64);
             }
 
             public override IntValue ToCheckedByte()
             {
                 // Checked conversion to the range 0..255. For example, 255.5 gives 255, while -1.0
                 // and 256.0 throw OverflowException.
-                byte b = checked((byte)Value);
-                return new IntValue((int)b, ValueKind2.UInt8);
+                return new IntValue(checked((byte)Value), ValueKind2.UInt8);
             }
         }
         private partial class ArithmeticValue : ValueBase
