@@ -204,8 +204,7 @@ namespace FrameworkBase.Oracle.DmnService
                                                 )S2 ON S1.ID=S2.STAFF_ID
                                             ) T4 ON H.ID = T4.ID WHERE 1 =1  ");
 
-            List<DbParameter> parameters = null;
-            parameters = new List<DbParameter>();
+            List<DbParameter> parameters = new List<DbParameter>();
             if (!keyword.IsEmpty())
             {
                 builder.Append(" AND (H.GH LIKE :GH OR H.NAME LIKE :GH OR H.TEL LIKE :GH OR H.PHONE LIKE :GH)");

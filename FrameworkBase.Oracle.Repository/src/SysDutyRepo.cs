@@ -21,8 +21,7 @@ namespace FrameworkBase.Oracle.Repository
         {
             StringBuilder sqlBuilder = new StringBuilder();
             sqlBuilder.Append(SysDutyEntity.GetBaseSql() + " WHERE F_Status=1 ");
-            List<OracleParameter> paras = null;
-            paras = new List<OracleParameter>();
+            List<OracleParameter> paras = new List<OracleParameter>();
             // A null or empty keyword applies no filter. A keyword of only spaces passes this
             // check and is trimmed to empty.
             if (!string.IsNullOrEmpty(keyword))
@@ -38,8 +37,7 @@ namespace FrameworkBase.Oracle.Repository
             StringBuilder sqlBuilder = new StringBuilder();
             // Same as GetList, but also only enabled records.
             sqlBuilder.Append(SysDutyEntity.GetBaseSql() + " WHERE F_Status=1 AND F_EnabledMark = 1 ");
-            List<OracleParameter> paras = null;
-            paras = new List<OracleParameter>();
+            List<OracleParameter> paras = new List<OracleParameter>();
             if (!string.IsNullOrEmpty(keyword))
             {
                 sqlBuilder.Append(" AND  (F_Code  LIKE   '%' || :KeyWord || '%' OR F_QueryCode LIKE '%' ||  :KeyWord || '%' OR F_Name LIKE '%'  || :KeyWord || '%')");

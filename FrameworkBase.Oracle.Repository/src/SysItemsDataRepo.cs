@@ -25,8 +25,7 @@ namespace FrameworkBase.Oracle.Repository
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("SELECT * FROM Sys_ItemsData t where t.Itemid=:itemid ");
-            List<OracleParameter> list = null;
-            list = new List<OracleParameter>
+            List<OracleParameter> list = new List<OracleParameter>
             {
                 new OracleParameter("itemid", itemId)
             };

@@ -39,8 +39,7 @@ namespace FrameworkBase.Repository
         public string GetValueByCode(string code)
         {
             // A missing or inactive code gives "" rather than null.
-            var liststr = IQueryable().Where(p => p.Code == code && p.zt == "1").Select(p => p.Value).FirstOrDefault() ?? "";
-            return liststr;
+            return IQueryable().Where(p => p.Code == code && p.zt == "1").Select(p => p.Value).FirstOrDefault() ?? "";
         }
 
         public int GetIntValueByCode(string code, int defaultValue = 0)

@@ -46,9 +46,8 @@ namespace FrameworkBase.Repository
                              DeleteDate, 
                              IsDeleted 
                              from [dbo].[SysDuty] where IsDeleted = 0 ");
-            List<SqlParameter> parameter = null;
             // The list is always created so ToArray yields an empty array when no filter is added.
-            parameter = new List<SqlParameter>();
+            List<SqlParameter> parameter = new List<SqlParameter>();
             // With no keyword no name filter is added, and every record not deleted is returned.
             if (!keyword.IsEmpty())
             {
@@ -85,8 +84,7 @@ namespace FrameworkBase.Repository
                              DeleteDate, 
                              IsDeleted 
                              from [dbo].[SysDuty] where IsDeleted = 0 and status=1 ");//获取1启用的职务
-            List<SqlParameter> parameter = null;
-            parameter = new List<SqlParameter>();
+            List<SqlParameter> parameter = new List<SqlParameter>();
             if (!keyword.IsEmpty())
             {
                 strSql.Append(@" and Name like @Name ");

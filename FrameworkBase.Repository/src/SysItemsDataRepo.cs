@@ -33,8 +33,7 @@ namespace FrameworkBase.Repository
             strSql.Append(@" SELECT  *
                                 FROM    dbo.Sys_ItemsData
                                 WHERE   DeleteMark = 0 ");
-            List<SqlParameter> para = null;
-            para = new List<SqlParameter>();
+            List<SqlParameter> para = new List<SqlParameter>();
             strSql.Append(@" AND ItemId = @ItemId");
             para.Add(new SqlParameter("@ItemId", itemId));
             if (!string.IsNullOrWhiteSpace(keyword))

@@ -20,8 +20,7 @@ namespace FrameworkBase.Repository
         {
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             stringBuilder.Append("SELECT * FROM Sys_Role WHERE DeleteMark = 0 ");
-            List<System.Data.SqlClient.SqlParameter> list = null;
-            list = new List<System.Data.SqlClient.SqlParameter>();
+            List<System.Data.SqlClient.SqlParameter> list = new List<System.Data.SqlClient.SqlParameter>();
             if (!string.IsNullOrEmpty(keyword))
             {
                 // CAST to VARCHAR without a length truncates to 30 characters in SQL Server, so
@@ -39,8 +38,7 @@ namespace FrameworkBase.Repository
         {
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             stringBuilder.Append("SELECT * FROM Sys_Role WHERE DeleteMark = 0 ");
-            List<System.Data.SqlClient.SqlParameter> list = null;
-            list = new List<System.Data.SqlClient.SqlParameter>();
+            List<System.Data.SqlClient.SqlParameter> list = new List<System.Data.SqlClient.SqlParameter>();
             if (!string.IsNullOrEmpty(keyword))
             {
                 stringBuilder.Append(" AND ( CAST(Sys_Role.FullName AS VARCHAR) LIKE @FullName )");

@@ -46,8 +46,7 @@ namespace FrameworkBase.MultiOrg.Repository.SystemManage
             }
             expression = expression.And(t => t.OrganizeId == orgId);
             // Sort ordering is applied to the list FindList returns after paging.
-            var list= base.FindList(expression, pagination).OrderBy(p => p.Sort).ToList();
-            return list;
+            return base.FindList(expression, pagination).OrderBy(p => p.Sort).ToList();
         }
         #endregion
     }
