@@ -34,14 +34,14 @@ namespace FrameworkBase.MultiOrg.DmnService
         /// </summary>
         static SysUserDmnService()
         {
-            // The defaults passed here equal the field initializers, so a missing key leaves 60
+            // The defaults passed here are the field initializers, so a missing key leaves 60
             // minutes and 3 attempts. Both values are read once per application domain, when this
             // type is first used.
-            LockTime = ConfigurationHelper.GetAppConfigIntValue("AccountLockTime", true, 60);
+            LockTime = ConfigurationHelper.GetAppConfigIntValue("AccountLockTime", true, LockTime);
             // This is a count of failed attempts, kept apart from LockTime, which is in minutes.
             // For example, AccountErrorTimes=5 with AccountLockTime=30 means 5 failures and a
             // 30-minute lock.
-            ErrorTimes = ConfigurationHelper.GetAppConfigIntValue("AccountErrorTimes", true, 3);
+            ErrorTimes = ConfigurationHelper.GetAppConfigIntValue("AccountErrorTimes", true, ErrorTimes);
         }
 
         /// <summary>
