@@ -26,17 +26,17 @@ namespace Arithmetic
                 private readonly MethodBase method;
                 private readonly ParameterMapping[] mappings;
 
-                public InvokeKey(MethodBase a, ParameterMapping[] b)
+                public InvokeKey(MethodBase method, ParameterMapping[] mappings)
                 {
-                    method = a;
-                    mappings = b ?? new ParameterMapping[0];
+                    this.method = method;
+                    this.mappings = mappings ?? new ParameterMapping[0];
                 }
 
-                public bool IsFieldArgument(int a) => GetMapping(a) != null;
+                public bool IsFieldArgument(int index) => GetMapping(index) != null;
 
-                public ParameterMapping GetMapping(int a) => a < mappings.Length ? mappings[a] : null;
+                public ParameterMapping GetMapping(int index) => index < mappings.Length ? mappings[index] : null;
 
-                public override bool Equals(object a) => a is InvokeKey k && k.method == method && k.mappings.SequenceEqual(mappings);
+                public override bool Equals(object obj) => obj is InvokeKey k && k.method == method && k.mappings.SequenceEqual(mappings);
 
                 public override int GetHashCode() => method.GetHashCode();
             }
@@ -45,7 +45,7 @@ namespace Arithmetic
 
             private static readonly Dictionary<InvokeKey, InvokeDelegate> instanceInvokers = new Dictionary<InvokeKey, InvokeDelegate>();
 
-            private static void EmitLoadInt(ILGenerator il, int a) => il.Emit(OpCodes.Ldc_I4, a);
+            private static void EmitLoadInt(ILGenerator il, int value) => il.Emit(OpCodes.Ldc_I4, value);
         }
 
         /// <summary>
@@ -74,11 +74,11 @@ namespace Arithmetic
 
             internal abstract bool HasValue();
 
-            internal abstract object ConvertToType(Type a);
+            internal abstract object ConvertToType(Type type);
 
-            internal abstract void CopyFrom(StackValue a);
+            internal abstract void CopyFrom(StackValue source);
 
-            internal virtual void CopyFromBase(StackValue a) => CopyFrom(a);
+            internal virtual void CopyFromBase(StackValue source) => CopyFrom(source);
 
             internal virtual bool IsReference() => false;
 
@@ -106,31 +106,31 @@ namespace Arithmetic
         /// <summary>
         /// The value sign-extended (S) or zero-extended from its own width (U) to 64 bits.
         /// </summary>
-        private static long S(StackValue a) => ((ValueBase)a).ToInt64().Payload.LongValue;
+        private static long S(StackValue value) => ((ValueBase)value).ToInt64().Payload.LongValue;
 
-        private static long U(StackValue a) => (long)((ValueBase)a).ToUInt64().Payload.ULongValue;
+        private static long U(StackValue value) => (long)((ValueBase)value).ToUInt64().Payload.ULongValue;
 
-        private static bool Signed(ValueKind2 a) => a is ValueKind2.Int8 or ValueKind2.Int16 or ValueKind2.Int32 or ValueKind2.Int64;
+        private static bool Signed(ValueKind2 kind) => kind is ValueKind2.Int8 or ValueKind2.Int16 or ValueKind2.Int32 or ValueKind2.Int64;
 
         /// <summary>
-        /// Integer conversion to width a: mode 0 is conv, 1 is conv.ovf, 2 is conv.ovf.un (the
-        /// source read as unsigned). Unchecked conversions to unsigned widths zero-extend.
+        /// Integer conversion to the width kind: mode 0 is conv, 1 is conv.ovf, 2 is conv.ovf.un
+        /// (the source read as unsigned). Unchecked conversions to unsigned widths zero-extend.
         /// </summary>
-        private static long Cv(ValueBase v, ValueKind2 a, int mode)
+        private static long Cv(ValueBase v, ValueKind2 kind, int mode)
         {
-            long x = mode == 2 || mode == 0 && !Signed(a) ? U(v) : S(v);
-            long r = a switch { ValueKind2.Int8 => (sbyte)x, ValueKind2.UInt8 => (byte)x, ValueKind2.Int16 => (short)x, ValueKind2.UInt16 => (ushort)x, ValueKind2.Int32 => (int)x, ValueKind2.UInt32 => (uint)x, _ => x };
-            if (mode > 0 && (r != x || x < 0 && Signed(a) == (mode == 2))) throw new OverflowException();
+            long x = mode == 2 || mode == 0 && !Signed(kind) ? U(v) : S(v);
+            long r = kind switch { ValueKind2.Int8 => (sbyte)x, ValueKind2.UInt8 => (byte)x, ValueKind2.Int16 => (short)x, ValueKind2.UInt16 => (ushort)x, ValueKind2.Int32 => (int)x, ValueKind2.UInt32 => (uint)x, _ => x };
+            if (mode > 0 && (r != x || x < 0 && Signed(kind) == (mode == 2))) throw new OverflowException();
             return r;
         }
 
-        private static IntValue I(ValueBase v, ValueKind2 a, int mode) => new IntValue((int)Cv(v, a, mode), a);
+        private static IntValue I(ValueBase v, ValueKind2 kind, int mode) => new IntValue((int)Cv(v, kind, mode), kind);
 
-        private static LongValue L(ValueBase v, ValueKind2 a, int mode) => new LongValue(Cv(v, a, mode), a);
+        private static LongValue L(ValueBase v, ValueKind2 kind, int mode) => new LongValue(Cv(v, kind, mode), kind);
 
         private static ArithmeticValue N(ValueBase v, bool unsigned, int mode) => new ArithmeticValue((nint)Cv(v, IntPtr.Size == 4 ? (unsigned ? ValueKind2.UInt32 : ValueKind2.Int32) : unsigned ? ValueKind2.UInt64 : ValueKind2.Int64, mode));
 
-        private static StackValue Of(ValueBase v, ValueKind2 a) => a switch
+        private static StackValue Of(ValueBase v, ValueKind2 kind) => kind switch
         {
             ValueKind2.Float32 => v.AsSingleVariant(),
             ValueKind2.Float64 => v.AsDoubleVariant(),
@@ -147,16 +147,16 @@ namespace Arithmetic
         };
 
         /// <summary>
-        /// Boxes integer bits as type a (Nullable unwrapped, enums included); with no type, or
+        /// Boxes integer bits as the type (Nullable unwrapped, enums included); with no type, or
         /// object, the width code picks the type. Other types get the code's type too.
         /// </summary>
-        private static object Box(long v, Type a, ValueKind2 code)
+        private static object Box(long v, Type type, ValueKind2 code)
         {
-            a = a == null ? null : Nullable.GetUnderlyingType(a) ?? a;
-            if (a != null && a.IsEnum) return Enum.ToObject(a, v);
-            if (a == typeof(IntPtr)) return (nint)v;
-            if (a == typeof(UIntPtr)) return (nuint)v;
-            switch (a == null || a == typeof(object) ? (TypeCode)code : Type.GetTypeCode(a))
+            type = type == null ? null : Nullable.GetUnderlyingType(type) ?? type;
+            if (type != null && type.IsEnum) return Enum.ToObject(type, v);
+            if (type == typeof(IntPtr)) return (nint)v;
+            if (type == typeof(UIntPtr)) return (nuint)v;
+            switch (type == null || type == typeof(object) ? (TypeCode)code : Type.GetTypeCode(type))
             {
                 case TypeCode.Boolean: return v != 0;
                 case TypeCode.Char: return (char)v;
@@ -257,7 +257,7 @@ namespace Arithmetic
         {
             public ValueKind2 Code;
 
-            internal override object ConvertToType(Type a) => Box(S(this), a, Code);
+            internal override object ConvertToType(Type type) => Box(S(this), type, Code);
 
             internal override bool HasValue() => IsNonZero();
 
@@ -265,7 +265,7 @@ namespace Arithmetic
 
             public override bool IsNonZero() => !IsZero();
 
-            public override StackValue CreateOfKind(ValueKind2 a) => Of(this, a);
+            public override StackValue CreateOfKind(ValueKind2 kind) => Of(this, kind);
 
             public override IntValue ToBoolean() => new IntValue(IsNonZero() ? 1 : 0, ValueKind2.Int1);
 
@@ -351,80 +351,80 @@ namespace Arithmetic
 
             public override StackValue Negate() => Make(Kind, -S(this));
 
-            public override StackValue Add(StackValue a) => Bin(this, a, Op.Add);
+            public override StackValue Add(StackValue other) => Bin(this, other, Op.Add);
 
-            public override StackValue Subtract(StackValue a) => Bin(this, a, Op.Sub);
+            public override StackValue Subtract(StackValue other) => Bin(this, other, Op.Sub);
 
-            public override StackValue Multiply(StackValue a) => Bin(this, a, Op.Mul);
+            public override StackValue Multiply(StackValue other) => Bin(this, other, Op.Mul);
 
-            public override StackValue Divide(StackValue a) => Bin(this, a, Op.Div);
+            public override StackValue Divide(StackValue other) => Bin(this, other, Op.Div);
 
-            public override StackValue Remainder(StackValue a) => Bin(this, a, Op.Rem);
+            public override StackValue Remainder(StackValue other) => Bin(this, other, Op.Rem);
 
-            public override StackValue BitwiseAnd(StackValue a) => Bin(this, a, Op.And);
+            public override StackValue BitwiseAnd(StackValue other) => Bin(this, other, Op.And);
 
-            public override StackValue BitwiseOr(StackValue a) => Bin(this, a, Op.Or);
+            public override StackValue BitwiseOr(StackValue other) => Bin(this, other, Op.Or);
 
-            public override StackValue BitwiseXor(StackValue a) => Bin(this, a, Op.Xor);
+            public override StackValue BitwiseXor(StackValue other) => Bin(this, other, Op.Xor);
 
-            public override StackValue ShiftLeft(StackValue a) => Bin(this, a, Op.Shl);
+            public override StackValue ShiftLeft(StackValue other) => Bin(this, other, Op.Shl);
 
-            public override StackValue ShiftRight(StackValue a) => Bin(this, a, Op.Shr);
+            public override StackValue ShiftRight(StackValue other) => Bin(this, other, Op.Shr);
 
-            public override StackValue LogicalAnd(StackValue a) => Bin(this, a, Op.DivUn);
+            public override StackValue LogicalAnd(StackValue other) => Bin(this, other, Op.DivUn);
 
-            public override StackValue LogicalOr(StackValue a) => Bin(this, a, Op.RemUn);
+            public override StackValue LogicalOr(StackValue other) => Bin(this, other, Op.RemUn);
 
-            public override StackValue Complement(StackValue a) => Bin(this, a, Op.ShrUn);
+            public override StackValue Complement(StackValue other) => Bin(this, other, Op.ShrUn);
 
-            public override StackValue Concatenate(StackValue a) => Bin(this, a, Op.AddOvf);
+            public override StackValue Concatenate(StackValue other) => Bin(this, other, Op.AddOvf);
 
-            public override StackValue Concatenate2(StackValue a) => Bin(this, a, Op.AddOvfUn);
+            public override StackValue Concatenate2(StackValue other) => Bin(this, other, Op.AddOvfUn);
 
-            public override StackValue Coalesce(StackValue a) => Bin(this, a, Op.SubOvf);
+            public override StackValue Coalesce(StackValue other) => Bin(this, other, Op.SubOvf);
 
-            public override StackValue Coalesce2(StackValue a) => Bin(this, a, Op.SubOvfUn);
+            public override StackValue Coalesce2(StackValue other) => Bin(this, other, Op.SubOvfUn);
 
-            public override StackValue Power(StackValue a) => Bin(this, a, Op.MulOvf);
+            public override StackValue Power(StackValue other) => Bin(this, other, Op.MulOvf);
 
-            public override StackValue Power2(StackValue a) => Bin(this, a, Op.MulOvfUn);
+            public override StackValue Power2(StackValue other) => Bin(this, other, Op.MulOvfUn);
 
-            public override bool IsEqualTo(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsEqualTo(StackValue other) => Cmp(this, other, false) == 0;
 
-            public override bool IsNotEqualTo(StackValue a) => Cmp(this, a, false) != 0;
+            public override bool IsNotEqualTo(StackValue other) => Cmp(this, other, false) != 0;
 
-            public override bool IsGreaterThan(StackValue a) => Cmp(this, a, false) == 1;
+            public override bool IsGreaterThan(StackValue other) => Cmp(this, other, false) == 1;
 
-            public override bool IsGreaterOrEqual(StackValue a) => Cmp(this, a, false) is 0 or 1;
+            public override bool IsGreaterOrEqual(StackValue other) => Cmp(this, other, false) is 0 or 1;
 
-            public override bool IsLessOrEqual(StackValue a) => Cmp(this, a, false) is -1 or 0;
+            public override bool IsLessOrEqual(StackValue other) => Cmp(this, other, false) is -1 or 0;
 
-            public override bool IsSameValue(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsSameValue(StackValue other) => Cmp(this, other, false) == 0;
 
-            public override bool IsLessThan(StackValue a) => Cmp(this, a, false) == -1;
+            public override bool IsLessThan(StackValue other) => Cmp(this, other, false) == -1;
 
-            public override bool IsLessThanRaw(StackValue a) => Cmp(this, a, true) is -1 or 2;
+            public override bool IsLessThanRaw(StackValue other) => Cmp(this, other, true) is -1 or 2;
         }
 
         private sealed class IntValue : IntegerValue
         {
             public Int32Bits Operand;
 
-            public IntValue(int a, ValueKind2 b = ValueKind2.Int32)
+            public IntValue(int value, ValueKind2 code = ValueKind2.Int32)
             {
                 Kind = NodeKind.Int32;
-                Operand.IntValue = a;
-                Code = b;
+                Operand.IntValue = value;
+                Code = code;
             }
 
-            public IntValue(uint a, ValueKind2 b) : this((int)a, b)
+            public IntValue(uint value, ValueKind2 code) : this((int)value, code)
             {
             }
 
-            internal override void CopyFrom(StackValue a)
+            internal override void CopyFrom(StackValue source)
             {
-                Operand = ((IntValue)a).Operand;
-                Code = ((IntValue)a).Code;
+                Operand = ((IntValue)source).Operand;
+                Code = ((IntValue)source).Code;
             }
 
             public override ValueBase Clone() => new IntValue(Operand.IntValue, Code);
@@ -438,21 +438,21 @@ namespace Arithmetic
         {
             public Int64Bits Payload;
 
-            public LongValue(long a, ValueKind2 b)
+            public LongValue(long value, ValueKind2 code)
             {
                 Kind = NodeKind.Int64;
-                Payload.LongValue = a;
-                Code = b;
+                Payload.LongValue = value;
+                Code = code;
             }
 
-            public LongValue(ulong a, ValueKind2 b) : this((long)a, b)
+            public LongValue(ulong value, ValueKind2 code) : this((long)value, code)
             {
             }
 
-            internal override void CopyFrom(StackValue a)
+            internal override void CopyFrom(StackValue source)
             {
-                Payload = ((LongValue)a).Payload;
-                Code = ((LongValue)a).Code;
+                Payload = ((LongValue)source).Payload;
+                Code = ((LongValue)source).Code;
             }
 
             public override ValueBase Clone() => new LongValue(Payload.LongValue, Code);
@@ -469,20 +469,20 @@ namespace Arithmetic
         {
             public nint Value;
 
-            public ArithmeticValue(nint a)
+            public ArithmeticValue(nint value)
             {
                 Kind = NodeKind.NativeInt;
-                Value = a;
+                Value = value;
             }
 
-            internal override void CopyFrom(StackValue a)
+            internal override void CopyFrom(StackValue source)
             {
-                Value = ((ArithmeticValue)a).Value;
+                Value = ((ArithmeticValue)source).Value;
             }
 
             public override ValueBase Clone() => new ArithmeticValue(Value);
 
-            internal override object ConvertToType(Type a) => Box(Value, a == null || a == typeof(object) ? typeof(IntPtr) : a, ValueKind2.Int64);
+            internal override object ConvertToType(Type type) => Box(Value, type == null || type == typeof(object) ? typeof(IntPtr) : type, ValueKind2.Int64);
 
             internal override bool HasValue() => IsNonZero();
 
@@ -490,7 +490,7 @@ namespace Arithmetic
 
             public override bool IsNonZero() => !IsZero();
 
-            public override StackValue CreateOfKind(ValueKind2 a) => Of(this, a);
+            public override StackValue CreateOfKind(ValueKind2 kind) => Of(this, kind);
 
             public override IntValue ToBoolean() => new IntValue(IsNonZero() ? 1 : 0, ValueKind2.Int1);
 
@@ -580,55 +580,55 @@ namespace Arithmetic
 
             public override StackValue Negate() => Make(Kind, -S(this));
 
-            public override StackValue Add(StackValue a) => Bin(this, a, Op.Add);
+            public override StackValue Add(StackValue other) => Bin(this, other, Op.Add);
 
-            public override StackValue Subtract(StackValue a) => Bin(this, a, Op.Sub);
+            public override StackValue Subtract(StackValue other) => Bin(this, other, Op.Sub);
 
-            public override StackValue Multiply(StackValue a) => Bin(this, a, Op.Mul);
+            public override StackValue Multiply(StackValue other) => Bin(this, other, Op.Mul);
 
-            public override StackValue Divide(StackValue a) => Bin(this, a, Op.Div);
+            public override StackValue Divide(StackValue other) => Bin(this, other, Op.Div);
 
-            public override StackValue Remainder(StackValue a) => Bin(this, a, Op.Rem);
+            public override StackValue Remainder(StackValue other) => Bin(this, other, Op.Rem);
 
-            public override StackValue BitwiseAnd(StackValue a) => Bin(this, a, Op.And);
+            public override StackValue BitwiseAnd(StackValue other) => Bin(this, other, Op.And);
 
-            public override StackValue BitwiseOr(StackValue a) => Bin(this, a, Op.Or);
+            public override StackValue BitwiseOr(StackValue other) => Bin(this, other, Op.Or);
 
-            public override StackValue BitwiseXor(StackValue a) => Bin(this, a, Op.Xor);
+            public override StackValue BitwiseXor(StackValue other) => Bin(this, other, Op.Xor);
 
-            public override StackValue ShiftLeft(StackValue a) => Bin(this, a, Op.Shl);
+            public override StackValue ShiftLeft(StackValue other) => Bin(this, other, Op.Shl);
 
-            public override StackValue ShiftRight(StackValue a) => Bin(this, a, Op.Shr);
+            public override StackValue ShiftRight(StackValue other) => Bin(this, other, Op.Shr);
 
-            public override StackValue LogicalAnd(StackValue a) => Bin(this, a, Op.DivUn);
+            public override StackValue LogicalAnd(StackValue other) => Bin(this, other, Op.DivUn);
 
-            public override StackValue LogicalOr(StackValue a) => Bin(this, a, Op.RemUn);
+            public override StackValue LogicalOr(StackValue other) => Bin(this, other, Op.RemUn);
 
-            public override StackValue Complement(StackValue a) => Bin(this, a, Op.ShrUn);
+            public override StackValue Complement(StackValue other) => Bin(this, other, Op.ShrUn);
 
-            public override StackValue Concatenate(StackValue a) => Bin(this, a, Op.AddOvf);
+            public override StackValue Concatenate(StackValue other) => Bin(this, other, Op.AddOvf);
 
-            public override StackValue Concatenate2(StackValue a) => Bin(this, a, Op.AddOvfUn);
+            public override StackValue Concatenate2(StackValue other) => Bin(this, other, Op.AddOvfUn);
 
-            public override StackValue Coalesce(StackValue a) => Bin(this, a, Op.SubOvf);
+            public override StackValue Coalesce(StackValue other) => Bin(this, other, Op.SubOvf);
 
-            public override StackValue Coalesce2(StackValue a) => Bin(this, a, Op.SubOvfUn);
+            public override StackValue Coalesce2(StackValue other) => Bin(this, other, Op.SubOvfUn);
 
-            public override StackValue Power(StackValue a) => Bin(this, a, Op.MulOvf);
+            public override StackValue Power(StackValue other) => Bin(this, other, Op.MulOvf);
 
-            public override StackValue Power2(StackValue a) => Bin(this, a, Op.MulOvfUn);
+            public override StackValue Power2(StackValue other) => Bin(this, other, Op.MulOvfUn);
 
-            public override bool IsEqualTo(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsEqualTo(StackValue other) => Cmp(this, other, false) == 0;
 
-            public override bool IsNotEqualTo(StackValue a) => Cmp(this, a, false) != 0;
+            public override bool IsNotEqualTo(StackValue other) => Cmp(this, other, false) != 0;
 
-            public override bool IsGreaterThan(StackValue a) => Cmp(this, a, false) == 1;
+            public override bool IsGreaterThan(StackValue other) => Cmp(this, other, false) == 1;
 
-            public override bool IsGreaterOrEqual(StackValue a) => Cmp(this, a, false) is 0 or 1;
+            public override bool IsGreaterOrEqual(StackValue other) => Cmp(this, other, false) is 0 or 1;
 
-            public override bool IsLessOrEqual(StackValue a) => Cmp(this, a, false) is -1 or 0;
+            public override bool IsLessOrEqual(StackValue other) => Cmp(this, other, false) is -1 or 0;
 
-            public override bool IsSameValue(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsSameValue(StackValue other) => Cmp(this, other, false) == 0;
         }
 
         /// <summary>
@@ -673,59 +673,59 @@ namespace Arithmetic
 
             public override StackValue Negate() => new FloatValue(-Value);
 
-            public override StackValue Add(StackValue a) => Bin(this, a, Op.Add);
+            public override StackValue Add(StackValue other) => Bin(this, other, Op.Add);
 
-            public override StackValue Subtract(StackValue a) => Bin(this, a, Op.Sub);
+            public override StackValue Subtract(StackValue other) => Bin(this, other, Op.Sub);
 
-            public override StackValue Multiply(StackValue a) => Bin(this, a, Op.Mul);
+            public override StackValue Multiply(StackValue other) => Bin(this, other, Op.Mul);
 
-            public override StackValue Divide(StackValue a) => Bin(this, a, Op.Div);
+            public override StackValue Divide(StackValue other) => Bin(this, other, Op.Div);
 
-            public override StackValue Remainder(StackValue a) => Bin(this, a, Op.Rem);
+            public override StackValue Remainder(StackValue other) => Bin(this, other, Op.Rem);
 
-            public override StackValue BitwiseAnd(StackValue a) => Bin(this, a, Op.And);
+            public override StackValue BitwiseAnd(StackValue other) => Bin(this, other, Op.And);
 
-            public override StackValue BitwiseOr(StackValue a) => Bin(this, a, Op.Or);
+            public override StackValue BitwiseOr(StackValue other) => Bin(this, other, Op.Or);
 
-            public override StackValue BitwiseXor(StackValue a) => Bin(this, a, Op.Xor);
+            public override StackValue BitwiseXor(StackValue other) => Bin(this, other, Op.Xor);
 
-            public override StackValue ShiftLeft(StackValue a) => Bin(this, a, Op.Shl);
+            public override StackValue ShiftLeft(StackValue other) => Bin(this, other, Op.Shl);
 
-            public override StackValue ShiftRight(StackValue a) => Bin(this, a, Op.Shr);
+            public override StackValue ShiftRight(StackValue other) => Bin(this, other, Op.Shr);
 
-            public override StackValue LogicalAnd(StackValue a) => Bin(this, a, Op.DivUn);
+            public override StackValue LogicalAnd(StackValue other) => Bin(this, other, Op.DivUn);
 
-            public override StackValue LogicalOr(StackValue a) => Bin(this, a, Op.RemUn);
+            public override StackValue LogicalOr(StackValue other) => Bin(this, other, Op.RemUn);
 
-            public override StackValue Complement(StackValue a) => Bin(this, a, Op.ShrUn);
+            public override StackValue Complement(StackValue other) => Bin(this, other, Op.ShrUn);
 
-            public override StackValue Concatenate(StackValue a) => Bin(this, a, Op.AddOvf);
+            public override StackValue Concatenate(StackValue other) => Bin(this, other, Op.AddOvf);
 
-            public override StackValue Concatenate2(StackValue a) => Bin(this, a, Op.AddOvfUn);
+            public override StackValue Concatenate2(StackValue other) => Bin(this, other, Op.AddOvfUn);
 
-            public override StackValue Coalesce(StackValue a) => Bin(this, a, Op.SubOvf);
+            public override StackValue Coalesce(StackValue other) => Bin(this, other, Op.SubOvf);
 
-            public override StackValue Coalesce2(StackValue a) => Bin(this, a, Op.SubOvfUn);
+            public override StackValue Coalesce2(StackValue other) => Bin(this, other, Op.SubOvfUn);
 
-            public override StackValue Power(StackValue a) => Bin(this, a, Op.MulOvf);
+            public override StackValue Power(StackValue other) => Bin(this, other, Op.MulOvf);
 
-            public override StackValue Power2(StackValue a) => Bin(this, a, Op.MulOvfUn);
+            public override StackValue Power2(StackValue other) => Bin(this, other, Op.MulOvfUn);
 
-            public override bool IsEqualTo(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsEqualTo(StackValue other) => Cmp(this, other, false) == 0;
 
-            public override bool IsNotEqualTo(StackValue a) => Cmp(this, a, false) != 0;
+            public override bool IsNotEqualTo(StackValue other) => Cmp(this, other, false) != 0;
 
-            public override bool IsGreaterThan(StackValue a) => Cmp(this, a, false) == 1;
+            public override bool IsGreaterThan(StackValue other) => Cmp(this, other, false) == 1;
 
-            public override bool IsGreaterOrEqual(StackValue a) => Cmp(this, a, false) is 0 or 1;
+            public override bool IsGreaterOrEqual(StackValue other) => Cmp(this, other, false) is 0 or 1;
 
-            public override bool IsLessOrEqual(StackValue a) => Cmp(this, a, false) is -1 or 0;
+            public override bool IsLessOrEqual(StackValue other) => Cmp(this, other, false) is -1 or 0;
 
-            public override bool IsSameValue(StackValue a) => Cmp(this, a, false) == 0;
+            public override bool IsSameValue(StackValue other) => Cmp(this, other, false) == 0;
 
-            public override bool IsLessThan(StackValue a) => Cmp(this, a, false) == -1;
+            public override bool IsLessThan(StackValue other) => Cmp(this, other, false) == -1;
 
-            public override bool IsLessThanRaw(StackValue a) => Cmp(this, a, true) is -1 or 2;
+            public override bool IsLessThanRaw(StackValue other) => Cmp(this, other, true) is -1 or 2;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Arithmetic
 
             public abstract bool IsNonZero();
 
-            public abstract StackValue CreateOfKind(ValueKind2 p0);
+            public abstract StackValue CreateOfKind(ValueKind2 kind);
 
             public abstract IntValue ToBoolean();
 
@@ -102,65 +102,65 @@ namespace Arithmetic
 
             public abstract StackValue Plus();
 
-            public abstract StackValue Add(StackValue p0);
+            public abstract StackValue Add(StackValue other);
 
-            public abstract StackValue Subtract(StackValue p0);
+            public abstract StackValue Subtract(StackValue other);
 
-            public abstract StackValue Multiply(StackValue p0);
+            public abstract StackValue Multiply(StackValue other);
 
-            public abstract StackValue Divide(StackValue p0);
+            public abstract StackValue Divide(StackValue other);
 
-            public abstract StackValue Remainder(StackValue p0);
+            public abstract StackValue Remainder(StackValue other);
 
-            public abstract StackValue BitwiseAnd(StackValue p0);
+            public abstract StackValue BitwiseAnd(StackValue other);
 
-            public abstract StackValue BitwiseOr(StackValue p0);
+            public abstract StackValue BitwiseOr(StackValue other);
 
-            public abstract StackValue BitwiseXor(StackValue p0);
+            public abstract StackValue BitwiseXor(StackValue other);
 
-            public abstract StackValue ShiftLeft(StackValue p0);
+            public abstract StackValue ShiftLeft(StackValue other);
 
-            public abstract StackValue ShiftRight(StackValue p0);
+            public abstract StackValue ShiftRight(StackValue other);
 
-            public abstract StackValue LogicalAnd(StackValue p0);
+            public abstract StackValue LogicalAnd(StackValue other);
 
-            public abstract StackValue LogicalOr(StackValue p0);
+            public abstract StackValue LogicalOr(StackValue other);
 
-            public abstract StackValue Power(StackValue p0);
+            public abstract StackValue Power(StackValue other);
 
-            public abstract StackValue Concatenate2(StackValue p0);
+            public abstract StackValue Concatenate2(StackValue other);
 
-            public abstract StackValue Coalesce(StackValue p0);
+            public abstract StackValue Coalesce(StackValue other);
 
             public abstract StackValue Negate();
 
-            public abstract StackValue Complement(StackValue p0);
+            public abstract StackValue Complement(StackValue other);
 
             public abstract ValueBase Clone();
 
-            public abstract StackValue Power2(StackValue p0);
+            public abstract StackValue Power2(StackValue other);
 
-            public abstract StackValue Concatenate(StackValue p0);
+            public abstract StackValue Concatenate(StackValue other);
 
-            public abstract StackValue Coalesce2(StackValue p0);
+            public abstract StackValue Coalesce2(StackValue other);
 
-            public abstract bool IsEqualTo(StackValue p0);
+            public abstract bool IsEqualTo(StackValue other);
 
-            public abstract bool IsNotEqualTo(StackValue p0);
+            public abstract bool IsNotEqualTo(StackValue other);
 
-            public abstract bool IsGreaterThan(StackValue p0);
+            public abstract bool IsGreaterThan(StackValue other);
 
-            public abstract bool IsGreaterOrEqual(StackValue p0);
+            public abstract bool IsGreaterOrEqual(StackValue other);
 
-            public abstract bool IsLessOrEqual(StackValue p0);
+            public abstract bool IsLessOrEqual(StackValue other);
 
-            public abstract bool IsSameValue(StackValue p0);
+            public abstract bool IsSameValue(StackValue other);
 
-            public abstract bool IsLessThan(StackValue p0);
+            public abstract bool IsLessThan(StackValue other);
             /// <summary>
             /// Same as IsLessThan, but the same bits are compared as unsigned numbers.
             /// </summary>
-            public abstract bool IsLessThanRaw(StackValue p0);
+            public abstract bool IsLessThanRaw(StackValue other);
 
             internal override bool IsConstant()
             {
@@ -189,33 +189,33 @@ namespace Arithmetic
             /// Throws InvalidCastException if the argument is not a FloatValue. Kind is not copied;
             /// only the number and its width code are.
             /// </summary>
-            internal override void CopyFrom(StackValue a)
+            internal override void CopyFrom(StackValue source)
             {
-                Value = ((FloatValue)a).Value;
-                Code = ((FloatValue)a).Code;
+                Value = ((FloatValue)source).Value;
+                Code = ((FloatValue)source).Code;
             }
 
-            internal override void CopyFromBase(StackValue a)
+            internal override void CopyFromBase(StackValue source)
             {
-                CopyFrom(a);
+                CopyFrom(source);
             }
 
-            public FloatValue(double a)
+            public FloatValue(double value)
             {
                 Kind = NodeKind.Double;
                 Code = ValueKind2.Float64;
-                Value = a;
+                Value = value;
             }
 
             /// <summary>
             /// Copy constructor used by Clone. It copies Kind, Code and Value, so the clone keeps
             /// whatever Kind the source had.
             /// </summary>
-            public FloatValue(FloatValue a)
+            public FloatValue(FloatValue source)
             {
-                Kind = a.Kind;
-                Code = a.Code;
-                Value = a.Value;
+                Kind = source.Kind;
+                Code = source.Code;
+                Value = source.Value;
             }
 
             public override ValueBase Clone()
@@ -223,29 +223,29 @@ namespace Arithmetic
                 return new FloatValue(this);
             }
 
-            public FloatValue(double a, ValueKind2 b)
+            public FloatValue(double value, ValueKind2 code)
             {
                 Kind = NodeKind.Double;
-                Value = a;
-                Code = b;
+                Value = value;
+                Code = code;
             }
 
             /// <summary>
             /// The float is widened to double. For example, 0.1f is stored as 0.100000001490116…,
             /// not 0.1.
             /// </summary>
-            public FloatValue(float a)
+            public FloatValue(float value)
             {
                 Kind = NodeKind.Double;
-                Value = a;
+                Value = value;
                 Code = ValueKind2.Float32;
             }
 
-            public FloatValue(float a, ValueKind2 b)
+            public FloatValue(float value, ValueKind2 code)
             {
                 Kind = NodeKind.Double;
-                Value = a;
-                Code = b;
+                Value = value;
+                Code = code;
             }
 
             /// <summary>
@@ -274,9 +274,9 @@ namespace Arithmetic
             /// Maps a target width code to the matching conversion. Any code not listed throws,
             /// with the UnknownType name as the message.
             /// </summary>
-            public override StackValue CreateOfKind(ValueKind2 a)
+            public override StackValue CreateOfKind(ValueKind2 kind)
             {
-                switch (a)
+                switch (kind)
                 {
                     case ValueKind2.Float32:
                         return AsSingleVariant();
@@ -305,25 +305,25 @@ namespace Arithmetic
                 }
             }
 
-            internal override object ConvertToType(Type a)
+            internal override object ConvertToType(Type type)
             {
                 // Unwraps Nullable<T> first, so float? and double? are handled the same as float
                 // and double.
-                if (a != null && a.IsGenericType && a.GetGenericTypeDefinition() == typeof(Nullable<>))
+                if (type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
                 {
-                    a = Nullable.GetUnderlyingType(a);
+                    type = Nullable.GetUnderlyingType(type);
                 }
-                if (a == typeof(float))
+                if (type == typeof(float))
                 {
                     return (float)Value;
                 }
-                if (a == typeof(double))
+                if (type == typeof(double))
                 {
                     return Value;
                 }
                 // With no requested type, or object, a Float32 value is returned as a boxed float
                 // to keep its width. For example, Value 1.5 with Code Float32 gives 1.5f.
-                if (a == null || a == typeof(object))
+                if (type == null || type == typeof(object))
                 {
                     if (Code == ValueKind2.Float32)
                     {
@@ -484,33 +484,33 @@ namespace Arithmetic
             /// Signed less-than against integer or arithmetic operands. For example, -1 &lt; 1 is
             /// true here, but false in IsLessThanRaw.
             /// </summary>
-            public override bool IsLessThan(StackValue a)
+            public override bool IsLessThan(StackValue other)
             {
                 // References are resolved first, so the type checks below see the referenced
                 // value.
-                if (a.IsReference())
+                if (other.IsReference())
                 {
-                    a = a.Resolve();
+                    other = other.Resolve();
                 }
-                if (a.IsIntValue())
+                if (other.IsIntValue())
                 {
                     // On 64-bit processes both sides are widened to 64 bits before comparing. On
                     // 32-bit processes the comparison uses 32-bit operands.
                     if (IntPtr.Size == 8)
                     {
-                        return ToInt64().Payload.LongValue < ((IntValue)a).ToInt64().Payload.LongValue;
+                        return ToInt64().Payload.LongValue < ((IntValue)other).ToInt64().Payload.LongValue;
                     }
                     // Here the IntValue operand's own 32-bit field is read directly, without
                     // converting it first.
-                    return ToInt32().Operand.IntValue < ((IntValue)a).Operand.IntValue;
+                    return ToInt32().Operand.IntValue < ((IntValue)other).Operand.IntValue;
                 }
-                if (a.IsArithmeticValue())
+                if (other.IsArithmeticValue())
                 {
                     if (IntPtr.Size == 8)
                     {
-                        return ToInt64().Payload.LongValue < ((ArithmeticValue)a).ToInt64().Payload.LongValue;
+                        return ToInt64().Payload.LongValue < ((ArithmeticValue)other).ToInt64().Payload.LongValue;
                     }
-                    return ToInt32().Operand.IntValue < ((ArithmeticValue)a).ToInt32().Operand.IntValue;
+                    return ToInt32().Operand.IntValue < ((ArithmeticValue)other).ToInt32().Operand.IntValue;
                 }
                 // Any operand that is neither an integer nor an arithmetic value is rejected.
                 throw new UnsupportedOperandException();
@@ -520,29 +520,29 @@ namespace Arithmetic
             /// Unsigned less-than. Negative values become large unsigned numbers, so -1 (all bits
             /// set) is not less than any other value.
             /// </summary>
-            public override bool IsLessThanRaw(StackValue a)
+            public override bool IsLessThanRaw(StackValue other)
             {
-                if (a.IsReference())
+                if (other.IsReference())
                 {
-                    a = a.Resolve();
+                    other = other.Resolve();
                 }
-                if (a.IsIntValue())
+                if (other.IsIntValue())
                 {
                     if (IntPtr.Size == 8)
                     {
                         // The same 64-bit payload as in IsLessThan, read as ulong. For example, -1
                         // becomes 18446744073709551615.
-                        return ToInt64().Payload.ULongValue < ((IntValue)a).ToInt64().Payload.ULongValue;
+                        return ToInt64().Payload.ULongValue < ((IntValue)other).ToInt64().Payload.ULongValue;
                     }
-                    return ToInt32().Operand.UIntValue < ((IntValue)a).Operand.UIntValue;
+                    return ToInt32().Operand.UIntValue < ((IntValue)other).Operand.UIntValue;
                 }
-                if (a.IsArithmeticValue())
+                if (other.IsArithmeticValue())
                 {
                     if (IntPtr.Size == 8)
                     {
-                        return ToInt64().Payload.ULongValue < ((ArithmeticValue)a).ToInt64().Payload.ULongValue;
+                        return ToInt64().Payload.ULongValue < ((ArithmeticValue)other).ToInt64().Payload.ULongValue;
                     }
-                    return ToInt32().Operand.UIntValue < ((ArithmeticValue)a).ToInt32().Operand.UIntValue;
+                    return ToInt32().Operand.UIntValue < ((ArithmeticValue)other).ToInt32().Operand.UIntValue;
                 }
                 throw new UnsupportedOperandException();
             }
