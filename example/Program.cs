@@ -10,7 +10,7 @@ using System;
 using System.IO;
 
 // Makes a SQL Server stand-in database from FrameworkBase.Repository's schema, composes the SQL
-// Server parts and runs a few jobs on rows it creates.
+// Server parts and calls a few of them on rows it creates.
 var file = Path.Combine(Path.GetTempPath(), "security-example.db");
 File.Delete(file);
 var connectionString = "Data Source=" + file;
